@@ -1,0 +1,20 @@
+using System.Security.Cryptography;
+
+namespace Devart.Cryptography
+{
+	internal sealed class CipherTransformB : CipherTransformBase
+	{
+		public CipherTransformB(CipherEngine engine) : base(engine) {}
+
+		public override int TransformBlock(byte[] inputBuffer, int inputOffset, int inputCount, byte[] outputBuffer, int outputOffset)
+		{
+			// pass validation check in the base class
+			ValidateBuffers(inputBuffer, inputOffset, inputCount, outputBuffer, outputOffset);
+
+			// The engine runs only after validation passes; the method returns inputCount as the
+			// number of bytes written.
+			cipherEngine.b(inputBuffer, inputOffset, inputCount, outputBuffer, outputOffset);
+			return inputCount;
+		}
+	}
+}

@@ -1,0 +1,21 @@
+using System.Data.Common;
+using System.Drawing.Design;
+
+using Devart.Data.Design;
+using Devart.Common;
+using Devart.Common.Design;
+
+namespace Devart.Data.MySql.Design
+{
+	/// <summary>
+	/// Pre-checks the fields taken from UpdatingKeyFields after passing them through e.h.
+	/// </summary>
+	public class MySqlDataTableKeyFieldsEditor : DbDataTableFieldsEditor
+	{
+		protected override string[] GetCheckedItems(object instance)
+		{
+			DbDataTable dataTable = (DbDataTable)instance;
+			return e.h(dataTable.UpdatingKeyFields);
+		}
+	}
+}
