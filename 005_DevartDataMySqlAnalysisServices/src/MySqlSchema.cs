@@ -43,7 +43,7 @@ namespace Devart.Data.MySql.AnalysisServices
             restrictionValues = ConvertRestrictions(collectionName, restrictionValues);
             if (collectionName == "Tables")
             {
-                retval = dbConnection.GetSchema(collectionName, restrictionValues == null ? new string[1] { this.dbConnection.Database } : restrictionValues);
+                retval = dbConnection.GetSchema(collectionName, restrictionValues == null ? new string[] { null, this.dbConnection.Database } : restrictionValues);
                 retval.Columns["Database"].ColumnName = "SchemaName";
                 retval.Columns["Name"].ColumnName = "TableName";
                 retval.Columns.Add("TableType", typeof(string));

@@ -1,0 +1,3 @@
+CREATE USER IF NOT EXISTS 'backend'@'localhost' IDENTIFIED BY 'backend';
+GRANT ALL PRIVILEGES ON *.* TO 'backend'@'localhost' WITH GRANT OPTION;
+FLUSH PRIVILEGES;
