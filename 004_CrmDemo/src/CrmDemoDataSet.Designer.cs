@@ -13,6 +13,93 @@ namespace CrmDemo {
     [global::System.ComponentModel.Design.HelpKeywordAttribute("vs.data.DataSet")]
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Devart.Common.DataSetGenerator.TypedDataSetGenerator", "4.20.15.0")]
     public partial class CrmDemoDataSet : Devart.Data.MySql.MySqlDataSet {
+        private PersonContactDataTable tablePersonContact;
+        private CompanyDataTable tableCompany;
+        private OrdersDataTable tableOrders;
+        private Order_DetailsDataTable tableOrder_Details;
+        private ProductsDataTable tableProducts;
+        private ProductCategoriesDataTable tableProductCategories;
+        
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        public CrmDemoDataSet() {
+            this.BeginInit();
+            this.InitClass();
+            this.EndInit();
+        }
+        
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.ComponentModel.Browsable(false)]
+        [global::System.ComponentModel.DesignerSerializationVisibility(global::System.ComponentModel.DesignerSerializationVisibility.Content)]
+        public CompanyDataTable Company {
+            get {
+                return this.tableCompany;
+            }
+        }
+        
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.ComponentModel.Browsable(false)]
+        [global::System.ComponentModel.DesignerSerializationVisibility(global::System.ComponentModel.DesignerSerializationVisibility.Content)]
+        public Order_DetailsDataTable Order_Details {
+            get {
+                return this.tableOrder_Details;
+            }
+        }
+        
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.ComponentModel.Browsable(false)]
+        [global::System.ComponentModel.DesignerSerializationVisibility(global::System.ComponentModel.DesignerSerializationVisibility.Content)]
+        public OrdersDataTable Orders {
+            get {
+                return this.tableOrders;
+            }
+        }
+        
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.ComponentModel.Browsable(false)]
+        [global::System.ComponentModel.DesignerSerializationVisibility(global::System.ComponentModel.DesignerSerializationVisibility.Content)]
+        public PersonContactDataTable PersonContact {
+            get {
+                return this.tablePersonContact;
+            }
+        }
+        
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.ComponentModel.Browsable(false)]
+        [global::System.ComponentModel.DesignerSerializationVisibility(global::System.ComponentModel.DesignerSerializationVisibility.Content)]
+        public ProductCategoriesDataTable ProductCategories {
+            get {
+                return this.tableProductCategories;
+            }
+        }
+        
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.ComponentModel.Browsable(false)]
+        [global::System.ComponentModel.DesignerSerializationVisibility(global::System.ComponentModel.DesignerSerializationVisibility.Content)]
+        public ProductsDataTable Products {
+            get {
+                return this.tableProducts;
+            }
+        }
+        
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        private void InitClass() {
+            this.DataSetName = "CrmDemoDataSet";
+            this.Prefix = "";
+            this.EnforceConstraints = true;
+            this.tablePersonContact = new PersonContactDataTable();
+            base.Tables.Add(this.tablePersonContact);
+            this.tableCompany = new CompanyDataTable();
+            base.Tables.Add(this.tableCompany);
+            this.tableOrders = new OrdersDataTable();
+            base.Tables.Add(this.tableOrders);
+            this.tableOrder_Details = new Order_DetailsDataTable();
+            base.Tables.Add(this.tableOrder_Details);
+            this.tableProducts = new ProductsDataTable();
+            base.Tables.Add(this.tableProducts);
+            this.tableProductCategories = new ProductCategoriesDataTable();
+            base.Tables.Add(this.tableProductCategories);
+        }
+        
         /// <summary>
         ///Represents the strongly named DataTable class.
         ///</summary>
@@ -20,6 +107,36 @@ namespace CrmDemo {
         [global::System.Xml.Serialization.XmlSchemaProviderAttribute("GetTypedTableSchema")]
         [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Devart.Common.DataSetGenerator.TypedDataSetGenerator", "4.20.15.0")]
         public partial class PersonContactDataTable : Devart.Data.MySql.MySqlDataTable, global::System.Collections.IEnumerable {
+            private global::System.Data.DataColumn columnContactID;
+            private global::System.Data.DataColumn columnTitle;
+            private global::System.Data.DataColumn columnFirstName;
+            private global::System.Data.DataColumn columnMiddleName;
+            private global::System.Data.DataColumn columnLastName;
+            private global::System.Data.DataColumn columnCompanyID;
+            private global::System.Data.DataColumn columnHomePhone;
+            private global::System.Data.DataColumn columnMobilePhone;
+            private global::System.Data.DataColumn columnAddressTitle;
+            private global::System.Data.DataColumn columnAddress;
+            private global::System.Data.DataColumn columnCity;
+            private global::System.Data.DataColumn columnRegion;
+            private global::System.Data.DataColumn columnPostalCode;
+            private global::System.Data.DataColumn columnCountry;
+            private global::System.Data.DataColumn columnPhone;
+            private global::System.Data.DataColumn columnFax;
+            
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            public PersonContactDataTable() {
+                this.TableName = "PersonContact";
+                this.BeginInit();
+                this.InitClass();
+                this.EndInit();
+            }
+            
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            public virtual global::System.Collections.IEnumerator GetEnumerator() {
+                return this.Rows.GetEnumerator();
+            }
+            
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             private void InitClass() {
                 this.columnContactID = new global::System.Data.DataColumn("ContactID", typeof(int), null, global::System.Data.MappingType.Element);
@@ -1024,6 +1141,859 @@ namespace CrmDemo {
 				this.TableMapping.ColumnMappings.Add("Country", "Country");
 				this.TableMapping.ColumnMappings.Add("Phone", "Phone");
 				this.TableMapping.ColumnMappings.Add("Fax", "Fax");
+            }
+        }
+        
+        public partial class CompanyDataTable {
+            private global::System.Data.DataColumn columnCompanyID;
+            private global::System.Data.DataColumn columnCompanyName;
+            private global::System.Data.DataColumn columnPrimaryContact;
+            private global::System.Data.DataColumn columnWeb;
+            private global::System.Data.DataColumn columnEmail;
+            private global::System.Data.DataColumn columnAddressTitle;
+            private global::System.Data.DataColumn columnAddress;
+            private global::System.Data.DataColumn columnCity;
+            private global::System.Data.DataColumn columnRegion;
+            private global::System.Data.DataColumn columnPostalCode;
+            private global::System.Data.DataColumn columnCountry;
+            private global::System.Data.DataColumn columnPhone;
+            private global::System.Data.DataColumn columnFax;
+            
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            public CompanyDataTable() {
+                this.TableName = "Company";
+                this.BeginInit();
+                this.InitClass();
+                this.EndInit();
+            }
+            
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            public virtual global::System.Collections.IEnumerator GetEnumerator() {
+                return this.Rows.GetEnumerator();
+            }
+        }
+        
+        [global::System.Serializable()]
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Devart.Common.DataSetGenerator.TypedDataSetGenerator", "4.20.15.0")]
+        public partial class OrdersDataTable : global::Devart.Data.MySql.MySqlDataTable, global::System.Collections.IEnumerable {
+            private global::System.Data.DataColumn columnOrderID;
+            private global::System.Data.DataColumn columnOrderDate;
+            private global::System.Data.DataColumn columnCompanyID;
+            private global::System.Data.DataColumn columnContactID;
+            
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            public OrdersDataTable() {
+                this.TableName = "Orders";
+                this.BeginInit();
+                this.InitClass();
+                this.EndInit();
+            }
+            
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            public virtual global::System.Collections.IEnumerator GetEnumerator() {
+                return this.Rows.GetEnumerator();
+            }
+            
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            private void InitClass() {
+                this.columnOrderID = new global::System.Data.DataColumn("OrderID", typeof(int), null, global::System.Data.MappingType.Element);
+                base.Columns.Add(this.columnOrderID);
+                this.columnOrderDate = new global::System.Data.DataColumn("OrderDate", typeof(global::System.DateTime), null, global::System.Data.MappingType.Element);
+                base.Columns.Add(this.columnOrderDate);
+                this.columnCompanyID = new global::System.Data.DataColumn("CompanyID", typeof(int), null, global::System.Data.MappingType.Element);
+                base.Columns.Add(this.columnCompanyID);
+                this.columnContactID = new global::System.Data.DataColumn("ContactID", typeof(int), null, global::System.Data.MappingType.Element);
+                base.Columns.Add(this.columnContactID);
+                this.Constraints.Add(new global::System.Data.UniqueConstraint("Constraint1", new global::System.Data.DataColumn[] {
+                                this.columnOrderID}, true));
+                this.columnOrderID.AllowDBNull = false;
+                this.columnOrderID.Unique = true;
+                global::Devart.Data.MySql.MySqlParameter param;
+                this.SelectCommand = new global::Devart.Data.MySql.MySqlCommand("select * from orders", this.Connection);
+                this.SelectCommand.CommandType = global::System.Data.CommandType.Text;
+                this.InsertCommand = new global::Devart.Data.MySql.MySqlCommand(@"INSERT INTO `orders` (`OrderID`, `OrderDate`, `CompanyID`, `ContactID`) VALUES (:p1, :p2, :p3, :p4)", this.Connection);
+                this.InsertCommand.CommandType = global::System.Data.CommandType.Text;
+                param = new global::Devart.Data.MySql.MySqlParameter();
+                param.DbType = global::System.Data.DbType.Int32;
+                param.Direction = global::System.Data.ParameterDirection.Input;
+                param.IsNullable = false;
+                param.ParameterName = "p1";
+                param.Size = 0;
+                param.SourceColumn = "OrderID";
+                param.SourceColumnNullMapping = false;
+                param.SourceVersion = global::System.Data.DataRowVersion.Current;
+                this.InsertCommand.Parameters.Add(param);
+                param = new global::Devart.Data.MySql.MySqlParameter();
+                param.DbType = global::System.Data.DbType.Date;
+                param.Direction = global::System.Data.ParameterDirection.Input;
+                param.IsNullable = false;
+                param.ParameterName = "p2";
+                param.Size = 0;
+                param.SourceColumn = "OrderDate";
+                param.SourceColumnNullMapping = false;
+                param.SourceVersion = global::System.Data.DataRowVersion.Current;
+                this.InsertCommand.Parameters.Add(param);
+                param = new global::Devart.Data.MySql.MySqlParameter();
+                param.DbType = global::System.Data.DbType.Int32;
+                param.Direction = global::System.Data.ParameterDirection.Input;
+                param.IsNullable = false;
+                param.ParameterName = "p3";
+                param.Size = 0;
+                param.SourceColumn = "CompanyID";
+                param.SourceColumnNullMapping = false;
+                param.SourceVersion = global::System.Data.DataRowVersion.Current;
+                this.InsertCommand.Parameters.Add(param);
+                param = new global::Devart.Data.MySql.MySqlParameter();
+                param.DbType = global::System.Data.DbType.Int32;
+                param.Direction = global::System.Data.ParameterDirection.Input;
+                param.IsNullable = false;
+                param.ParameterName = "p4";
+                param.Size = 0;
+                param.SourceColumn = "ContactID";
+                param.SourceColumnNullMapping = false;
+                param.SourceVersion = global::System.Data.DataRowVersion.Current;
+                this.InsertCommand.Parameters.Add(param);
+                this.UpdateCommand = new global::Devart.Data.MySql.MySqlCommand(@"UPDATE `orders` SET `OrderID` = :OrderID, `OrderDate` = :OrderDate, `CompanyID` = :CompanyID, `ContactID` = :ContactID WHERE ((`OrderID` = :Original_OrderID) AND ((:IsNull_OrderDate = 1 AND `OrderDate` IS NULL) OR (`OrderDate` = :Original_OrderDate)) AND ((:IsNull_CompanyID = 1 AND `CompanyID` IS NULL) OR (`CompanyID` = :Original_CompanyID)) AND ((:IsNull_ContactID = 1 AND `ContactID` IS NULL) OR (`ContactID` = :Original_ContactID)))", this.Connection);
+                this.UpdateCommand.CommandType = global::System.Data.CommandType.Text;
+                param = new global::Devart.Data.MySql.MySqlParameter();
+                param.DbType = global::System.Data.DbType.Int32;
+                param.Direction = global::System.Data.ParameterDirection.Input;
+                param.IsNullable = false;
+                param.ParameterName = "OrderID";
+                param.Size = 0;
+                param.SourceColumn = "OrderID";
+                param.SourceColumnNullMapping = false;
+                param.SourceVersion = global::System.Data.DataRowVersion.Current;
+                this.UpdateCommand.Parameters.Add(param);
+                param = new global::Devart.Data.MySql.MySqlParameter();
+                param.DbType = global::System.Data.DbType.Date;
+                param.Direction = global::System.Data.ParameterDirection.Input;
+                param.IsNullable = false;
+                param.ParameterName = "OrderDate";
+                param.Size = 0;
+                param.SourceColumn = "OrderDate";
+                param.SourceColumnNullMapping = false;
+                param.SourceVersion = global::System.Data.DataRowVersion.Current;
+                this.UpdateCommand.Parameters.Add(param);
+                param = new global::Devart.Data.MySql.MySqlParameter();
+                param.DbType = global::System.Data.DbType.Int32;
+                param.Direction = global::System.Data.ParameterDirection.Input;
+                param.IsNullable = false;
+                param.ParameterName = "CompanyID";
+                param.Size = 0;
+                param.SourceColumn = "CompanyID";
+                param.SourceColumnNullMapping = false;
+                param.SourceVersion = global::System.Data.DataRowVersion.Current;
+                this.UpdateCommand.Parameters.Add(param);
+                param = new global::Devart.Data.MySql.MySqlParameter();
+                param.DbType = global::System.Data.DbType.Int32;
+                param.Direction = global::System.Data.ParameterDirection.Input;
+                param.IsNullable = false;
+                param.ParameterName = "ContactID";
+                param.Size = 0;
+                param.SourceColumn = "ContactID";
+                param.SourceColumnNullMapping = false;
+                param.SourceVersion = global::System.Data.DataRowVersion.Current;
+                this.UpdateCommand.Parameters.Add(param);
+                param = new global::Devart.Data.MySql.MySqlParameter();
+                param.DbType = global::System.Data.DbType.Int32;
+                param.Direction = global::System.Data.ParameterDirection.Input;
+                param.IsNullable = false;
+                param.ParameterName = "Original_OrderID";
+                param.Size = 0;
+                param.SourceColumn = "OrderID";
+                param.SourceColumnNullMapping = false;
+                param.SourceVersion = global::System.Data.DataRowVersion.Original;
+                this.UpdateCommand.Parameters.Add(param);
+                param = new global::Devart.Data.MySql.MySqlParameter();
+                param.DbType = global::System.Data.DbType.Int32;
+                param.Direction = global::System.Data.ParameterDirection.Input;
+                param.IsNullable = false;
+                param.ParameterName = "IsNull_OrderDate";
+                param.Size = 0;
+                param.SourceColumn = "OrderDate";
+                param.SourceColumnNullMapping = true;
+                param.SourceVersion = global::System.Data.DataRowVersion.Original;
+                this.UpdateCommand.Parameters.Add(param);
+                param = new global::Devart.Data.MySql.MySqlParameter();
+                param.DbType = global::System.Data.DbType.Date;
+                param.Direction = global::System.Data.ParameterDirection.Input;
+                param.IsNullable = false;
+                param.ParameterName = "Original_OrderDate";
+                param.Size = 0;
+                param.SourceColumn = "OrderDate";
+                param.SourceColumnNullMapping = false;
+                param.SourceVersion = global::System.Data.DataRowVersion.Original;
+                this.UpdateCommand.Parameters.Add(param);
+                param = new global::Devart.Data.MySql.MySqlParameter();
+                param.DbType = global::System.Data.DbType.Int32;
+                param.Direction = global::System.Data.ParameterDirection.Input;
+                param.IsNullable = false;
+                param.ParameterName = "IsNull_CompanyID";
+                param.Size = 0;
+                param.SourceColumn = "CompanyID";
+                param.SourceColumnNullMapping = true;
+                param.SourceVersion = global::System.Data.DataRowVersion.Original;
+                this.UpdateCommand.Parameters.Add(param);
+                param = new global::Devart.Data.MySql.MySqlParameter();
+                param.DbType = global::System.Data.DbType.Int32;
+                param.Direction = global::System.Data.ParameterDirection.Input;
+                param.IsNullable = false;
+                param.ParameterName = "Original_CompanyID";
+                param.Size = 0;
+                param.SourceColumn = "CompanyID";
+                param.SourceColumnNullMapping = false;
+                param.SourceVersion = global::System.Data.DataRowVersion.Original;
+                this.UpdateCommand.Parameters.Add(param);
+                param = new global::Devart.Data.MySql.MySqlParameter();
+                param.DbType = global::System.Data.DbType.Int32;
+                param.Direction = global::System.Data.ParameterDirection.Input;
+                param.IsNullable = false;
+                param.ParameterName = "IsNull_ContactID";
+                param.Size = 0;
+                param.SourceColumn = "ContactID";
+                param.SourceColumnNullMapping = true;
+                param.SourceVersion = global::System.Data.DataRowVersion.Original;
+                this.UpdateCommand.Parameters.Add(param);
+                param = new global::Devart.Data.MySql.MySqlParameter();
+                param.DbType = global::System.Data.DbType.Int32;
+                param.Direction = global::System.Data.ParameterDirection.Input;
+                param.IsNullable = false;
+                param.ParameterName = "Original_ContactID";
+                param.Size = 0;
+                param.SourceColumn = "ContactID";
+                param.SourceColumnNullMapping = false;
+                param.SourceVersion = global::System.Data.DataRowVersion.Original;
+                this.UpdateCommand.Parameters.Add(param);
+                this.DeleteCommand = new global::Devart.Data.MySql.MySqlCommand(@"DELETE FROM `orders` WHERE ((`OrderID` = :Original_OrderID) AND ((:IsNull_OrderDate = 1 AND `OrderDate` IS NULL) OR (`OrderDate` = :Original_OrderDate)) AND ((:IsNull_CompanyID = 1 AND `CompanyID` IS NULL) OR (`CompanyID` = :Original_CompanyID)) AND ((:IsNull_ContactID = 1 AND `ContactID` IS NULL) OR (`ContactID` = :Original_ContactID)))", this.Connection);
+                this.DeleteCommand.CommandType = global::System.Data.CommandType.Text;
+                param = new global::Devart.Data.MySql.MySqlParameter();
+                param.DbType = global::System.Data.DbType.Int32;
+                param.Direction = global::System.Data.ParameterDirection.Input;
+                param.IsNullable = false;
+                param.ParameterName = "Original_OrderID";
+                param.Size = 0;
+                param.SourceColumn = "OrderID";
+                param.SourceColumnNullMapping = false;
+                param.SourceVersion = global::System.Data.DataRowVersion.Original;
+                this.DeleteCommand.Parameters.Add(param);
+                param = new global::Devart.Data.MySql.MySqlParameter();
+                param.DbType = global::System.Data.DbType.Int32;
+                param.Direction = global::System.Data.ParameterDirection.Input;
+                param.IsNullable = false;
+                param.ParameterName = "IsNull_OrderDate";
+                param.Size = 0;
+                param.SourceColumn = "OrderDate";
+                param.SourceColumnNullMapping = true;
+                param.SourceVersion = global::System.Data.DataRowVersion.Original;
+                this.DeleteCommand.Parameters.Add(param);
+                param = new global::Devart.Data.MySql.MySqlParameter();
+                param.DbType = global::System.Data.DbType.Date;
+                param.Direction = global::System.Data.ParameterDirection.Input;
+                param.IsNullable = false;
+                param.ParameterName = "Original_OrderDate";
+                param.Size = 0;
+                param.SourceColumn = "OrderDate";
+                param.SourceColumnNullMapping = false;
+                param.SourceVersion = global::System.Data.DataRowVersion.Original;
+                this.DeleteCommand.Parameters.Add(param);
+                param = new global::Devart.Data.MySql.MySqlParameter();
+                param.DbType = global::System.Data.DbType.Int32;
+                param.Direction = global::System.Data.ParameterDirection.Input;
+                param.IsNullable = false;
+                param.ParameterName = "IsNull_CompanyID";
+                param.Size = 0;
+                param.SourceColumn = "CompanyID";
+                param.SourceColumnNullMapping = true;
+                param.SourceVersion = global::System.Data.DataRowVersion.Original;
+                this.DeleteCommand.Parameters.Add(param);
+                param = new global::Devart.Data.MySql.MySqlParameter();
+                param.DbType = global::System.Data.DbType.Int32;
+                param.Direction = global::System.Data.ParameterDirection.Input;
+                param.IsNullable = false;
+                param.ParameterName = "Original_CompanyID";
+                param.Size = 0;
+                param.SourceColumn = "CompanyID";
+                param.SourceColumnNullMapping = false;
+                param.SourceVersion = global::System.Data.DataRowVersion.Original;
+                this.DeleteCommand.Parameters.Add(param);
+                param = new global::Devart.Data.MySql.MySqlParameter();
+                param.DbType = global::System.Data.DbType.Int32;
+                param.Direction = global::System.Data.ParameterDirection.Input;
+                param.IsNullable = false;
+                param.ParameterName = "IsNull_ContactID";
+                param.Size = 0;
+                param.SourceColumn = "ContactID";
+                param.SourceColumnNullMapping = true;
+                param.SourceVersion = global::System.Data.DataRowVersion.Original;
+                this.DeleteCommand.Parameters.Add(param);
+                param = new global::Devart.Data.MySql.MySqlParameter();
+                param.DbType = global::System.Data.DbType.Int32;
+                param.Direction = global::System.Data.ParameterDirection.Input;
+                param.IsNullable = false;
+                param.ParameterName = "Original_ContactID";
+                param.Size = 0;
+                param.SourceColumn = "ContactID";
+                param.SourceColumnNullMapping = false;
+                param.SourceVersion = global::System.Data.DataRowVersion.Original;
+                this.DeleteCommand.Parameters.Add(param);
+                this.TableMapping.DataSetTable = "Orders";
+                this.TableMapping.SourceTable = "SourceTable1";
+                this.TableMapping.ColumnMappings.Add("OrderID", "OrderID");
+                this.TableMapping.ColumnMappings.Add("OrderDate", "OrderDate");
+                this.TableMapping.ColumnMappings.Add("CompanyID", "CompanyID");
+                this.TableMapping.ColumnMappings.Add("ContactID", "ContactID");
+            }
+        }
+        
+        [global::System.Serializable()]
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Devart.Common.DataSetGenerator.TypedDataSetGenerator", "4.20.15.0")]
+        public partial class Order_DetailsDataTable : global::Devart.Data.MySql.MySqlDataTable, global::System.Collections.IEnumerable {
+            private global::System.Data.DataColumn columnOrderID;
+            private global::System.Data.DataColumn columnProductID;
+            private global::System.Data.DataColumn columnQuantity;
+            
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            public Order_DetailsDataTable() {
+                this.TableName = "Order_Details";
+                this.BeginInit();
+                this.InitClass();
+                this.EndInit();
+            }
+            
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            public virtual global::System.Collections.IEnumerator GetEnumerator() {
+                return this.Rows.GetEnumerator();
+            }
+            
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            private void InitClass() {
+                this.columnOrderID = new global::System.Data.DataColumn("OrderID", typeof(int), null, global::System.Data.MappingType.Element);
+                base.Columns.Add(this.columnOrderID);
+                this.columnProductID = new global::System.Data.DataColumn("ProductID", typeof(int), null, global::System.Data.MappingType.Element);
+                base.Columns.Add(this.columnProductID);
+                this.columnQuantity = new global::System.Data.DataColumn("Quantity", typeof(int), null, global::System.Data.MappingType.Element);
+                base.Columns.Add(this.columnQuantity);
+                this.Constraints.Add(new global::System.Data.UniqueConstraint("Constraint1", new global::System.Data.DataColumn[] {
+                                this.columnOrderID,
+                                this.columnProductID}, true));
+                this.columnOrderID.AllowDBNull = false;
+                this.columnProductID.AllowDBNull = false;
+                this.columnQuantity.AllowDBNull = false;
+                global::Devart.Data.MySql.MySqlParameter param;
+                this.SelectCommand = new global::Devart.Data.MySql.MySqlCommand("select * from order_details", this.Connection);
+                this.SelectCommand.CommandType = global::System.Data.CommandType.Text;
+                this.InsertCommand = new global::Devart.Data.MySql.MySqlCommand(@"INSERT INTO `order_details` (`OrderID`, `ProductID`, `Quantity`) VALUES (:p1, :p2, :p3)", this.Connection);
+                this.InsertCommand.CommandType = global::System.Data.CommandType.Text;
+                param = new global::Devart.Data.MySql.MySqlParameter();
+                param.DbType = global::System.Data.DbType.Int32;
+                param.Direction = global::System.Data.ParameterDirection.Input;
+                param.IsNullable = false;
+                param.ParameterName = "p1";
+                param.Size = 0;
+                param.SourceColumn = "OrderID";
+                param.SourceColumnNullMapping = false;
+                param.SourceVersion = global::System.Data.DataRowVersion.Current;
+                this.InsertCommand.Parameters.Add(param);
+                param = new global::Devart.Data.MySql.MySqlParameter();
+                param.DbType = global::System.Data.DbType.Int32;
+                param.Direction = global::System.Data.ParameterDirection.Input;
+                param.IsNullable = false;
+                param.ParameterName = "p2";
+                param.Size = 0;
+                param.SourceColumn = "ProductID";
+                param.SourceColumnNullMapping = false;
+                param.SourceVersion = global::System.Data.DataRowVersion.Current;
+                this.InsertCommand.Parameters.Add(param);
+                param = new global::Devart.Data.MySql.MySqlParameter();
+                param.DbType = global::System.Data.DbType.Int32;
+                param.Direction = global::System.Data.ParameterDirection.Input;
+                param.IsNullable = false;
+                param.ParameterName = "p3";
+                param.Size = 0;
+                param.SourceColumn = "Quantity";
+                param.SourceColumnNullMapping = false;
+                param.SourceVersion = global::System.Data.DataRowVersion.Current;
+                this.InsertCommand.Parameters.Add(param);
+                this.UpdateCommand = new global::Devart.Data.MySql.MySqlCommand(@"UPDATE `order_details` SET `OrderID` = :OrderID, `ProductID` = :ProductID, `Quantity` = :Quantity WHERE ((`OrderID` = :Original_OrderID) AND (`ProductID` = :Original_ProductID) AND (`Quantity` = :Original_Quantity))", this.Connection);
+                this.UpdateCommand.CommandType = global::System.Data.CommandType.Text;
+                param = new global::Devart.Data.MySql.MySqlParameter();
+                param.DbType = global::System.Data.DbType.Int32;
+                param.Direction = global::System.Data.ParameterDirection.Input;
+                param.IsNullable = false;
+                param.ParameterName = "OrderID";
+                param.Size = 0;
+                param.SourceColumn = "OrderID";
+                param.SourceColumnNullMapping = false;
+                param.SourceVersion = global::System.Data.DataRowVersion.Current;
+                this.UpdateCommand.Parameters.Add(param);
+                param = new global::Devart.Data.MySql.MySqlParameter();
+                param.DbType = global::System.Data.DbType.Int32;
+                param.Direction = global::System.Data.ParameterDirection.Input;
+                param.IsNullable = false;
+                param.ParameterName = "ProductID";
+                param.Size = 0;
+                param.SourceColumn = "ProductID";
+                param.SourceColumnNullMapping = false;
+                param.SourceVersion = global::System.Data.DataRowVersion.Current;
+                this.UpdateCommand.Parameters.Add(param);
+                param = new global::Devart.Data.MySql.MySqlParameter();
+                param.DbType = global::System.Data.DbType.Int32;
+                param.Direction = global::System.Data.ParameterDirection.Input;
+                param.IsNullable = false;
+                param.ParameterName = "Quantity";
+                param.Size = 0;
+                param.SourceColumn = "Quantity";
+                param.SourceColumnNullMapping = false;
+                param.SourceVersion = global::System.Data.DataRowVersion.Current;
+                this.UpdateCommand.Parameters.Add(param);
+                param = new global::Devart.Data.MySql.MySqlParameter();
+                param.DbType = global::System.Data.DbType.Int32;
+                param.Direction = global::System.Data.ParameterDirection.Input;
+                param.IsNullable = false;
+                param.ParameterName = "Original_OrderID";
+                param.Size = 0;
+                param.SourceColumn = "OrderID";
+                param.SourceColumnNullMapping = false;
+                param.SourceVersion = global::System.Data.DataRowVersion.Original;
+                this.UpdateCommand.Parameters.Add(param);
+                param = new global::Devart.Data.MySql.MySqlParameter();
+                param.DbType = global::System.Data.DbType.Int32;
+                param.Direction = global::System.Data.ParameterDirection.Input;
+                param.IsNullable = false;
+                param.ParameterName = "Original_ProductID";
+                param.Size = 0;
+                param.SourceColumn = "ProductID";
+                param.SourceColumnNullMapping = false;
+                param.SourceVersion = global::System.Data.DataRowVersion.Original;
+                this.UpdateCommand.Parameters.Add(param);
+                param = new global::Devart.Data.MySql.MySqlParameter();
+                param.DbType = global::System.Data.DbType.Int32;
+                param.Direction = global::System.Data.ParameterDirection.Input;
+                param.IsNullable = false;
+                param.ParameterName = "Original_Quantity";
+                param.Size = 0;
+                param.SourceColumn = "Quantity";
+                param.SourceColumnNullMapping = false;
+                param.SourceVersion = global::System.Data.DataRowVersion.Original;
+                this.UpdateCommand.Parameters.Add(param);
+                this.DeleteCommand = new global::Devart.Data.MySql.MySqlCommand(@"DELETE FROM `order_details` WHERE ((`OrderID` = :Original_OrderID) AND (`ProductID` = :Original_ProductID) AND (`Quantity` = :Original_Quantity))", this.Connection);
+                this.DeleteCommand.CommandType = global::System.Data.CommandType.Text;
+                param = new global::Devart.Data.MySql.MySqlParameter();
+                param.DbType = global::System.Data.DbType.Int32;
+                param.Direction = global::System.Data.ParameterDirection.Input;
+                param.IsNullable = false;
+                param.ParameterName = "Original_OrderID";
+                param.Size = 0;
+                param.SourceColumn = "OrderID";
+                param.SourceColumnNullMapping = false;
+                param.SourceVersion = global::System.Data.DataRowVersion.Original;
+                this.DeleteCommand.Parameters.Add(param);
+                param = new global::Devart.Data.MySql.MySqlParameter();
+                param.DbType = global::System.Data.DbType.Int32;
+                param.Direction = global::System.Data.ParameterDirection.Input;
+                param.IsNullable = false;
+                param.ParameterName = "Original_ProductID";
+                param.Size = 0;
+                param.SourceColumn = "ProductID";
+                param.SourceColumnNullMapping = false;
+                param.SourceVersion = global::System.Data.DataRowVersion.Original;
+                this.DeleteCommand.Parameters.Add(param);
+                param = new global::Devart.Data.MySql.MySqlParameter();
+                param.DbType = global::System.Data.DbType.Int32;
+                param.Direction = global::System.Data.ParameterDirection.Input;
+                param.IsNullable = false;
+                param.ParameterName = "Original_Quantity";
+                param.Size = 0;
+                param.SourceColumn = "Quantity";
+                param.SourceColumnNullMapping = false;
+                param.SourceVersion = global::System.Data.DataRowVersion.Original;
+                this.DeleteCommand.Parameters.Add(param);
+                this.TableMapping.DataSetTable = "Order_Details";
+                this.TableMapping.SourceTable = "SourceTable1";
+                this.TableMapping.ColumnMappings.Add("OrderID", "OrderID");
+                this.TableMapping.ColumnMappings.Add("ProductID", "ProductID");
+                this.TableMapping.ColumnMappings.Add("Quantity", "Quantity");
+            }
+        }
+        
+        [global::System.Serializable()]
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Devart.Common.DataSetGenerator.TypedDataSetGenerator", "4.20.15.0")]
+        public partial class ProductsDataTable : global::Devart.Data.MySql.MySqlDataTable, global::System.Collections.IEnumerable {
+            private global::System.Data.DataColumn columnProductID;
+            private global::System.Data.DataColumn columnProductName;
+            private global::System.Data.DataColumn columnCategoryID;
+            private global::System.Data.DataColumn columnPrice;
+            
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            public ProductsDataTable() {
+                this.TableName = "Products";
+                this.BeginInit();
+                this.InitClass();
+                this.EndInit();
+            }
+            
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            public virtual global::System.Collections.IEnumerator GetEnumerator() {
+                return this.Rows.GetEnumerator();
+            }
+            
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            private void InitClass() {
+                this.columnProductID = new global::System.Data.DataColumn("ProductID", typeof(int), null, global::System.Data.MappingType.Element);
+                base.Columns.Add(this.columnProductID);
+                this.columnProductName = new global::System.Data.DataColumn("ProductName", typeof(string), null, global::System.Data.MappingType.Element);
+                base.Columns.Add(this.columnProductName);
+                this.columnCategoryID = new global::System.Data.DataColumn("CategoryID", typeof(int), null, global::System.Data.MappingType.Element);
+                base.Columns.Add(this.columnCategoryID);
+                this.columnPrice = new global::System.Data.DataColumn("Price", typeof(decimal), null, global::System.Data.MappingType.Element);
+                base.Columns.Add(this.columnPrice);
+                this.Constraints.Add(new global::System.Data.UniqueConstraint("Constraint1", new global::System.Data.DataColumn[] {
+                                this.columnProductID}, true));
+                this.columnProductID.AllowDBNull = false;
+                this.columnProductName.AllowDBNull = false;
+                this.columnProductID.Unique = true;
+                global::Devart.Data.MySql.MySqlParameter param;
+                this.SelectCommand = new global::Devart.Data.MySql.MySqlCommand("select * from products", this.Connection);
+                this.SelectCommand.CommandType = global::System.Data.CommandType.Text;
+                this.InsertCommand = new global::Devart.Data.MySql.MySqlCommand(@"INSERT INTO `products` (`ProductID`, `ProductName`, `CategoryID`, `Price`) VALUES (:p1, :p2, :p3, :p4)", this.Connection);
+                this.InsertCommand.CommandType = global::System.Data.CommandType.Text;
+                param = new global::Devart.Data.MySql.MySqlParameter();
+                param.DbType = global::System.Data.DbType.Int32;
+                param.Direction = global::System.Data.ParameterDirection.Input;
+                param.IsNullable = false;
+                param.ParameterName = "p1";
+                param.Size = 0;
+                param.SourceColumn = "ProductID";
+                param.SourceColumnNullMapping = false;
+                param.SourceVersion = global::System.Data.DataRowVersion.Current;
+                this.InsertCommand.Parameters.Add(param);
+                param = new global::Devart.Data.MySql.MySqlParameter();
+                param.DbType = global::System.Data.DbType.AnsiString;
+                param.Direction = global::System.Data.ParameterDirection.Input;
+                param.IsNullable = false;
+                param.ParameterName = "p2";
+                param.Size = 0;
+                param.SourceColumn = "ProductName";
+                param.SourceColumnNullMapping = false;
+                param.SourceVersion = global::System.Data.DataRowVersion.Current;
+                this.InsertCommand.Parameters.Add(param);
+                param = new global::Devart.Data.MySql.MySqlParameter();
+                param.DbType = global::System.Data.DbType.Int32;
+                param.Direction = global::System.Data.ParameterDirection.Input;
+                param.IsNullable = false;
+                param.ParameterName = "p3";
+                param.Size = 0;
+                param.SourceColumn = "CategoryID";
+                param.SourceColumnNullMapping = false;
+                param.SourceVersion = global::System.Data.DataRowVersion.Current;
+                this.InsertCommand.Parameters.Add(param);
+                param = new global::Devart.Data.MySql.MySqlParameter();
+                param.DbType = global::System.Data.DbType.Decimal;
+                param.Direction = global::System.Data.ParameterDirection.Input;
+                param.IsNullable = false;
+                param.ParameterName = "p4";
+                param.Size = 0;
+                param.SourceColumn = "Price";
+                param.SourceColumnNullMapping = false;
+                param.SourceVersion = global::System.Data.DataRowVersion.Current;
+                this.InsertCommand.Parameters.Add(param);
+                this.UpdateCommand = new global::Devart.Data.MySql.MySqlCommand(@"UPDATE `products` SET `ProductID` = :ProductID, `ProductName` = :ProductName, `CategoryID` = :CategoryID, `Price` = :Price WHERE ((`ProductID` = :Original_ProductID) AND (`ProductName` = :Original_ProductName) AND ((:IsNull_CategoryID = 1 AND `CategoryID` IS NULL) OR (`CategoryID` = :Original_CategoryID)) AND ((:IsNull_Price = 1 AND `Price` IS NULL) OR (`Price` = :Original_Price)))", this.Connection);
+                this.UpdateCommand.CommandType = global::System.Data.CommandType.Text;
+                param = new global::Devart.Data.MySql.MySqlParameter();
+                param.DbType = global::System.Data.DbType.Int32;
+                param.Direction = global::System.Data.ParameterDirection.Input;
+                param.IsNullable = false;
+                param.ParameterName = "ProductID";
+                param.Size = 0;
+                param.SourceColumn = "ProductID";
+                param.SourceColumnNullMapping = false;
+                param.SourceVersion = global::System.Data.DataRowVersion.Current;
+                this.UpdateCommand.Parameters.Add(param);
+                param = new global::Devart.Data.MySql.MySqlParameter();
+                param.DbType = global::System.Data.DbType.AnsiString;
+                param.Direction = global::System.Data.ParameterDirection.Input;
+                param.IsNullable = false;
+                param.ParameterName = "ProductName";
+                param.Size = 0;
+                param.SourceColumn = "ProductName";
+                param.SourceColumnNullMapping = false;
+                param.SourceVersion = global::System.Data.DataRowVersion.Current;
+                this.UpdateCommand.Parameters.Add(param);
+                param = new global::Devart.Data.MySql.MySqlParameter();
+                param.DbType = global::System.Data.DbType.Int32;
+                param.Direction = global::System.Data.ParameterDirection.Input;
+                param.IsNullable = false;
+                param.ParameterName = "CategoryID";
+                param.Size = 0;
+                param.SourceColumn = "CategoryID";
+                param.SourceColumnNullMapping = false;
+                param.SourceVersion = global::System.Data.DataRowVersion.Current;
+                this.UpdateCommand.Parameters.Add(param);
+                param = new global::Devart.Data.MySql.MySqlParameter();
+                param.DbType = global::System.Data.DbType.Decimal;
+                param.Direction = global::System.Data.ParameterDirection.Input;
+                param.IsNullable = false;
+                param.ParameterName = "Price";
+                param.Size = 0;
+                param.SourceColumn = "Price";
+                param.SourceColumnNullMapping = false;
+                param.SourceVersion = global::System.Data.DataRowVersion.Current;
+                this.UpdateCommand.Parameters.Add(param);
+                param = new global::Devart.Data.MySql.MySqlParameter();
+                param.DbType = global::System.Data.DbType.Int32;
+                param.Direction = global::System.Data.ParameterDirection.Input;
+                param.IsNullable = false;
+                param.ParameterName = "Original_ProductID";
+                param.Size = 0;
+                param.SourceColumn = "ProductID";
+                param.SourceColumnNullMapping = false;
+                param.SourceVersion = global::System.Data.DataRowVersion.Original;
+                this.UpdateCommand.Parameters.Add(param);
+                param = new global::Devart.Data.MySql.MySqlParameter();
+                param.DbType = global::System.Data.DbType.AnsiString;
+                param.Direction = global::System.Data.ParameterDirection.Input;
+                param.IsNullable = false;
+                param.ParameterName = "Original_ProductName";
+                param.Size = 0;
+                param.SourceColumn = "ProductName";
+                param.SourceColumnNullMapping = false;
+                param.SourceVersion = global::System.Data.DataRowVersion.Original;
+                this.UpdateCommand.Parameters.Add(param);
+                param = new global::Devart.Data.MySql.MySqlParameter();
+                param.DbType = global::System.Data.DbType.Int32;
+                param.Direction = global::System.Data.ParameterDirection.Input;
+                param.IsNullable = false;
+                param.ParameterName = "IsNull_CategoryID";
+                param.Size = 0;
+                param.SourceColumn = "CategoryID";
+                param.SourceColumnNullMapping = true;
+                param.SourceVersion = global::System.Data.DataRowVersion.Original;
+                this.UpdateCommand.Parameters.Add(param);
+                param = new global::Devart.Data.MySql.MySqlParameter();
+                param.DbType = global::System.Data.DbType.Int32;
+                param.Direction = global::System.Data.ParameterDirection.Input;
+                param.IsNullable = false;
+                param.ParameterName = "Original_CategoryID";
+                param.Size = 0;
+                param.SourceColumn = "CategoryID";
+                param.SourceColumnNullMapping = false;
+                param.SourceVersion = global::System.Data.DataRowVersion.Original;
+                this.UpdateCommand.Parameters.Add(param);
+                param = new global::Devart.Data.MySql.MySqlParameter();
+                param.DbType = global::System.Data.DbType.Int32;
+                param.Direction = global::System.Data.ParameterDirection.Input;
+                param.IsNullable = false;
+                param.ParameterName = "IsNull_Price";
+                param.Size = 0;
+                param.SourceColumn = "Price";
+                param.SourceColumnNullMapping = true;
+                param.SourceVersion = global::System.Data.DataRowVersion.Original;
+                this.UpdateCommand.Parameters.Add(param);
+                param = new global::Devart.Data.MySql.MySqlParameter();
+                param.DbType = global::System.Data.DbType.Decimal;
+                param.Direction = global::System.Data.ParameterDirection.Input;
+                param.IsNullable = false;
+                param.ParameterName = "Original_Price";
+                param.Size = 0;
+                param.SourceColumn = "Price";
+                param.SourceColumnNullMapping = false;
+                param.SourceVersion = global::System.Data.DataRowVersion.Original;
+                this.UpdateCommand.Parameters.Add(param);
+                this.DeleteCommand = new global::Devart.Data.MySql.MySqlCommand(@"DELETE FROM `products` WHERE ((`ProductID` = :Original_ProductID) AND (`ProductName` = :Original_ProductName) AND ((:IsNull_CategoryID = 1 AND `CategoryID` IS NULL) OR (`CategoryID` = :Original_CategoryID)) AND ((:IsNull_Price = 1 AND `Price` IS NULL) OR (`Price` = :Original_Price)))", this.Connection);
+                this.DeleteCommand.CommandType = global::System.Data.CommandType.Text;
+                param = new global::Devart.Data.MySql.MySqlParameter();
+                param.DbType = global::System.Data.DbType.Int32;
+                param.Direction = global::System.Data.ParameterDirection.Input;
+                param.IsNullable = false;
+                param.ParameterName = "Original_ProductID";
+                param.Size = 0;
+                param.SourceColumn = "ProductID";
+                param.SourceColumnNullMapping = false;
+                param.SourceVersion = global::System.Data.DataRowVersion.Original;
+                this.DeleteCommand.Parameters.Add(param);
+                param = new global::Devart.Data.MySql.MySqlParameter();
+                param.DbType = global::System.Data.DbType.AnsiString;
+                param.Direction = global::System.Data.ParameterDirection.Input;
+                param.IsNullable = false;
+                param.ParameterName = "Original_ProductName";
+                param.Size = 0;
+                param.SourceColumn = "ProductName";
+                param.SourceColumnNullMapping = false;
+                param.SourceVersion = global::System.Data.DataRowVersion.Original;
+                this.DeleteCommand.Parameters.Add(param);
+                param = new global::Devart.Data.MySql.MySqlParameter();
+                param.DbType = global::System.Data.DbType.Int32;
+                param.Direction = global::System.Data.ParameterDirection.Input;
+                param.IsNullable = false;
+                param.ParameterName = "IsNull_CategoryID";
+                param.Size = 0;
+                param.SourceColumn = "CategoryID";
+                param.SourceColumnNullMapping = true;
+                param.SourceVersion = global::System.Data.DataRowVersion.Original;
+                this.DeleteCommand.Parameters.Add(param);
+                param = new global::Devart.Data.MySql.MySqlParameter();
+                param.DbType = global::System.Data.DbType.Int32;
+                param.Direction = global::System.Data.ParameterDirection.Input;
+                param.IsNullable = false;
+                param.ParameterName = "Original_CategoryID";
+                param.Size = 0;
+                param.SourceColumn = "CategoryID";
+                param.SourceColumnNullMapping = false;
+                param.SourceVersion = global::System.Data.DataRowVersion.Original;
+                this.DeleteCommand.Parameters.Add(param);
+                param = new global::Devart.Data.MySql.MySqlParameter();
+                param.DbType = global::System.Data.DbType.Int32;
+                param.Direction = global::System.Data.ParameterDirection.Input;
+                param.IsNullable = false;
+                param.ParameterName = "IsNull_Price";
+                param.Size = 0;
+                param.SourceColumn = "Price";
+                param.SourceColumnNullMapping = true;
+                param.SourceVersion = global::System.Data.DataRowVersion.Original;
+                this.DeleteCommand.Parameters.Add(param);
+                param = new global::Devart.Data.MySql.MySqlParameter();
+                param.DbType = global::System.Data.DbType.Decimal;
+                param.Direction = global::System.Data.ParameterDirection.Input;
+                param.IsNullable = false;
+                param.ParameterName = "Original_Price";
+                param.Size = 0;
+                param.SourceColumn = "Price";
+                param.SourceColumnNullMapping = false;
+                param.SourceVersion = global::System.Data.DataRowVersion.Original;
+                this.DeleteCommand.Parameters.Add(param);
+                this.TableMapping.DataSetTable = "Products";
+                this.TableMapping.SourceTable = "SourceTable1";
+                this.TableMapping.ColumnMappings.Add("ProductID", "ProductID");
+                this.TableMapping.ColumnMappings.Add("ProductName", "ProductName");
+                this.TableMapping.ColumnMappings.Add("CategoryID", "CategoryID");
+                this.TableMapping.ColumnMappings.Add("Price", "Price");
+            }
+        }
+        
+        [global::System.Serializable()]
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Devart.Common.DataSetGenerator.TypedDataSetGenerator", "4.20.15.0")]
+        public partial class ProductCategoriesDataTable : global::Devart.Data.MySql.MySqlDataTable, global::System.Collections.IEnumerable {
+            private global::System.Data.DataColumn columnCategoryID;
+            private global::System.Data.DataColumn columnCategoryName;
+            
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            public ProductCategoriesDataTable() {
+                this.TableName = "ProductCategories";
+                this.BeginInit();
+                this.InitClass();
+                this.EndInit();
+            }
+            
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            public virtual global::System.Collections.IEnumerator GetEnumerator() {
+                return this.Rows.GetEnumerator();
+            }
+            
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+            private void InitClass() {
+                this.columnCategoryID = new global::System.Data.DataColumn("CategoryID", typeof(int), null, global::System.Data.MappingType.Element);
+                base.Columns.Add(this.columnCategoryID);
+                this.columnCategoryName = new global::System.Data.DataColumn("CategoryName", typeof(string), null, global::System.Data.MappingType.Element);
+                base.Columns.Add(this.columnCategoryName);
+                this.Constraints.Add(new global::System.Data.UniqueConstraint("Constraint1", new global::System.Data.DataColumn[] {
+                                this.columnCategoryID}, true));
+                this.columnCategoryID.AllowDBNull = false;
+                this.columnCategoryName.AllowDBNull = false;
+                this.columnCategoryID.Unique = true;
+                global::Devart.Data.MySql.MySqlParameter param;
+                this.SelectCommand = new global::Devart.Data.MySql.MySqlCommand("select * from productcategories", this.Connection);
+                this.SelectCommand.CommandType = global::System.Data.CommandType.Text;
+                this.InsertCommand = new global::Devart.Data.MySql.MySqlCommand(@"INSERT INTO `productcategories` (`CategoryID`, `CategoryName`) VALUES (:p1, :p2)", this.Connection);
+                this.InsertCommand.CommandType = global::System.Data.CommandType.Text;
+                param = new global::Devart.Data.MySql.MySqlParameter();
+                param.DbType = global::System.Data.DbType.Int32;
+                param.Direction = global::System.Data.ParameterDirection.Input;
+                param.IsNullable = false;
+                param.ParameterName = "p1";
+                param.Size = 0;
+                param.SourceColumn = "CategoryID";
+                param.SourceColumnNullMapping = false;
+                param.SourceVersion = global::System.Data.DataRowVersion.Current;
+                this.InsertCommand.Parameters.Add(param);
+                param = new global::Devart.Data.MySql.MySqlParameter();
+                param.DbType = global::System.Data.DbType.AnsiString;
+                param.Direction = global::System.Data.ParameterDirection.Input;
+                param.IsNullable = false;
+                param.ParameterName = "p2";
+                param.Size = 0;
+                param.SourceColumn = "CategoryName";
+                param.SourceColumnNullMapping = false;
+                param.SourceVersion = global::System.Data.DataRowVersion.Current;
+                this.InsertCommand.Parameters.Add(param);
+                this.UpdateCommand = new global::Devart.Data.MySql.MySqlCommand(@"UPDATE `productcategories` SET `CategoryID` = :CategoryID, `CategoryName` = :CategoryName WHERE ((`CategoryID` = :Original_CategoryID) AND (`CategoryName` = :Original_CategoryName))", this.Connection);
+                this.UpdateCommand.CommandType = global::System.Data.CommandType.Text;
+                param = new global::Devart.Data.MySql.MySqlParameter();
+                param.DbType = global::System.Data.DbType.Int32;
+                param.Direction = global::System.Data.ParameterDirection.Input;
+                param.IsNullable = false;
+                param.ParameterName = "CategoryID";
+                param.Size = 0;
+                param.SourceColumn = "CategoryID";
+                param.SourceColumnNullMapping = false;
+                param.SourceVersion = global::System.Data.DataRowVersion.Current;
+                this.UpdateCommand.Parameters.Add(param);
+                param = new global::Devart.Data.MySql.MySqlParameter();
+                param.DbType = global::System.Data.DbType.AnsiString;
+                param.Direction = global::System.Data.ParameterDirection.Input;
+                param.IsNullable = false;
+                param.ParameterName = "CategoryName";
+                param.Size = 0;
+                param.SourceColumn = "CategoryName";
+                param.SourceColumnNullMapping = false;
+                param.SourceVersion = global::System.Data.DataRowVersion.Current;
+                this.UpdateCommand.Parameters.Add(param);
+                param = new global::Devart.Data.MySql.MySqlParameter();
+                param.DbType = global::System.Data.DbType.Int32;
+                param.Direction = global::System.Data.ParameterDirection.Input;
+                param.IsNullable = false;
+                param.ParameterName = "Original_CategoryID";
+                param.Size = 0;
+                param.SourceColumn = "CategoryID";
+                param.SourceColumnNullMapping = false;
+                param.SourceVersion = global::System.Data.DataRowVersion.Original;
+                this.UpdateCommand.Parameters.Add(param);
+                param = new global::Devart.Data.MySql.MySqlParameter();
+                param.DbType = global::System.Data.DbType.AnsiString;
+                param.Direction = global::System.Data.ParameterDirection.Input;
+                param.IsNullable = false;
+                param.ParameterName = "Original_CategoryName";
+                param.Size = 0;
+                param.SourceColumn = "CategoryName";
+                param.SourceColumnNullMapping = false;
+                param.SourceVersion = global::System.Data.DataRowVersion.Original;
+                this.UpdateCommand.Parameters.Add(param);
+                this.DeleteCommand = new global::Devart.Data.MySql.MySqlCommand(@"DELETE FROM `productcategories` WHERE ((`CategoryID` = :Original_CategoryID) AND (`CategoryName` = :Original_CategoryName))", this.Connection);
+                this.DeleteCommand.CommandType = global::System.Data.CommandType.Text;
+                param = new global::Devart.Data.MySql.MySqlParameter();
+                param.DbType = global::System.Data.DbType.Int32;
+                param.Direction = global::System.Data.ParameterDirection.Input;
+                param.IsNullable = false;
+                param.ParameterName = "Original_CategoryID";
+                param.Size = 0;
+                param.SourceColumn = "CategoryID";
+                param.SourceColumnNullMapping = false;
+                param.SourceVersion = global::System.Data.DataRowVersion.Original;
+                this.DeleteCommand.Parameters.Add(param);
+                param = new global::Devart.Data.MySql.MySqlParameter();
+                param.DbType = global::System.Data.DbType.AnsiString;
+                param.Direction = global::System.Data.ParameterDirection.Input;
+                param.IsNullable = false;
+                param.ParameterName = "Original_CategoryName";
+                param.Size = 0;
+                param.SourceColumn = "CategoryName";
+                param.SourceColumnNullMapping = false;
+                param.SourceVersion = global::System.Data.DataRowVersion.Original;
+                this.DeleteCommand.Parameters.Add(param);
+                this.TableMapping.DataSetTable = "ProductCategories";
+                this.TableMapping.SourceTable = "SourceTable1";
+                this.TableMapping.ColumnMappings.Add("CategoryID", "CategoryID");
+                this.TableMapping.ColumnMappings.Add("CategoryName", "CategoryName");
             }
         }
     }

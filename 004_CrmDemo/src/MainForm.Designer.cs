@@ -183,7 +183,6 @@ namespace CrmDemo
         // 
         this.images.ImageStream = ((System.Windows.Forms.ImageListStreamer)(resources.GetObject("images.ImageStream")));
         this.images.TransparentColor = System.Drawing.Color.Magenta;
-        this.images.Images.SetKeyName(0, "Demo.bmp");
         // 
         // tsConnection
         // 
