@@ -72,17 +72,19 @@ namespace Devart.Data.MySql.Entity
     }
 
     /// <summary>
-    /// An update with no changed columns becomes a query that returns no rows, because MySQL
-    /// rejects an UPDATE with an empty SET. A reported row count of zero could then be taken as a
-    /// concurrency failure by the caller.
+    /// An update with no changed columns sets the first key column to itself, because MySQL
+    /// rejects an UPDATE with an empty SET. The predicate keeps the concurrency check: a row that
+    /// no longer matches reports a row count of zero, which the caller takes as a concurrency failure.
     /// </summary>
     protected override void HandleEmptyUpdate(DbUpdateCommandTree tree, DbCommand command, SqlGenerator sqlGenerator)
     {
       if (tree.Returning != null)
         throw new NotSupportedException("ReturningSql generation is not supported for empty updates");
 
-      // dual gives the SELECT a FROM clause, and WHERE 1=0 makes sure it returns no rows.
-      command.CommandText = "SELECT 1 FROM dual WHERE 1=0";
+      EntitySetBase target = ((DbScanExpression)tree.Target.Expression).Target;
+      string key = QuoteIdentifier(target.ElementType.KeyMembers[0].Name);
+      command.CommandText = "update " + QuoteIdentifier(target.Name) + " set " + key + " = " + key + " where ";
+      tree.Predicate.Accept(sqlGenerator);
     }
 
     internal override DbParameterBase CreateCommandParameter()
