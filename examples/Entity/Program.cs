@@ -75,6 +75,14 @@ namespace Entity
       }
     }
 
+    private static void Print<T>(string title, IQueryable<T> query)
+    {
+      Console.WriteLine("-- " + title);
+      Console.WriteLine(((ObjectQuery)query).ToTraceString());
+      foreach (T row in query)
+        Console.WriteLine("   " + row);
+    }
+
     public static void Main(string[] args)
     {
       string database = args.Length > 0 ? args[0] : "ef_example";
@@ -107,6 +115,19 @@ namespace Entity
         Console.WriteLine("Updated: Bob's salary to " + staff[1].Salary + "; confirmed Carol unchanged; deleted: Dave #" + staff[3].Id);
       }
 
+      using (var company = new Company(database))
+      {
+        decimal minimum = 4000m;
+        Print("filter with a parameter", company.Employees.Where(e => e.Salary > minimum).Select(e => e.Name));
+        Print("projection, ordering", company.Employees.OrderByDescending(e => e.Salary).Select(e => new { e.Name, e.Salary }));
+        Print("skip and take", company.Employees.OrderBy(e => e.Name).Skip(1).Take(1).Select(e => e.Name));
+        Print("join along a navigation property", company.Employees.Select(e => new { e.Name, Department = e.Department.Name }));
+        Print("group with aggregates", company.Employees.GroupBy(e => e.Department.Name).Select(g => new { g.Key, Count = g.Count(), Total = g.Sum(e => e.Salary) }));
+        Print("canonical functions", company.Employees.Select(e => new { Lower = e.Name.ToLower(), Upper = e.Name.ToUpper(), IndexOfR = e.Name.IndexOf("r"),
+          e.Hired.Millisecond, And = e.Flags & 6, Or = e.Flags | 1, Xor = e.Flags ^ 3, Not = ~e.Flags, Past = e.Hired < DateTime.Now && e.Hired < DateTime.UtcNow }));
+        Print("time constant and casts", company.Employees.Where(e => e.ShiftStart >= new TimeSpan(8, 0, 0)).OrderBy(e => e.Name)
+          .Select(e => new { e.Name, Real = (double)e.Salary, Whole = (long)e.Flags, Exact = (decimal)e.Id }));
+      }
     }
   }
 }

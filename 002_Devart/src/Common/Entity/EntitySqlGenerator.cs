@@ -86,14 +86,41 @@ namespace Devart.Common.Entity
 		protected FragmentSql ProcessArgument(FragmentSql input, string varName, TypeUsage varType, out DistinctData d)
 		{
 			SelectFragmentSql old = input as SelectFragmentSql;
-			if (old != null && old.Select.IsEmpty && old.FromData.Children != null)
-				throw new NotSupportedException("A join without a projection can't be nested as a derived table.");
 			SelectFragmentSql select = this.NewSelect(varName, out d);
 			select.From.Append("(");
 			select.From.Append(input);
 			select.From.Append(") AS ");
 			select.From.Append(d);
+			if (old != null && old.Select.IsEmpty && old.FromData.Children != null)
+				select.FromData = d = this.SelectJoinColumns(old, old.FromData, varType.GetMetadata(), d.Name, new HashSet<string>());
 			return select;
+		}
+
+		// A join becomes a derived table only with a select list of its columns under unique names;
+		// the symbol returned maps each joined input to the renamed columns of the new alias.
+		private DistinctData SelectJoinColumns(SelectFragmentSql join, DistinctData joined, TypeUsage rowType, string alias, HashSet<string> names)
+		{
+			DistinctData result = new DistinctData(null);
+			foreach (EdmProperty input in ((RowType)rowType.EdmType).Properties)
+			{
+				DistinctData child = joined.Children[input.Name];
+				if (child.Children != null)
+				{
+					result.Children[input.Name] = this.SelectJoinColumns(join, child, input.TypeUsage, alias, names);
+					continue;
+				}
+				DistinctData renamed = new DistinctData(alias) { Columns = new Dictionary<string, string>() };
+				foreach (EdmProperty column in ((StructuralType)input.TypeUsage.EdmType).Members.OfType<EdmProperty>())
+				{
+					string name = column.Name;
+					for (int i = 1; !names.Add(name); i++)
+						name = column.Name + i;
+					renamed.Columns[column.Name] = name;
+					join.Select.AppendItem(Build(this.Column(child, column.Name), " AS ", this.QuoteIdentifier(name)), ", ");
+				}
+				result.Children[input.Name] = renamed;
+			}
+			return result;
 		}
 
 		protected FragmentSql ProcessArgument(DbExpression input, bool addDefaultColumns)
@@ -216,7 +243,7 @@ namespace Devart.Common.Entity
 			SqlBuilder result = new SqlBuilder();
 			result.Append(d);
 			result.Append(".");
-			result.Append(this.QuoteIdentifier(name));
+			result.Append(this.QuoteIdentifier(d.Columns != null ? d.Columns[name] : name));
 			return result;
 		}
 
@@ -398,7 +425,7 @@ namespace Devart.Common.Entity
 				if (this.FunctionTranslators.TryGetValue(name.ToLowerInvariant(), out handler))
 					return handler(this, e);
 				if (!this.CanonicalFunctionNames.TryGetValue(name.ToLowerInvariant(), out name))
-					name = e.Function.Name.ToUpperInvariant();
+					name = e.Function.Name == "Length" ? "CHAR_LENGTH" : e.Function.Name.ToUpperInvariant();
 			}
 			return this.Call(name, false, e.Arguments);
 		}

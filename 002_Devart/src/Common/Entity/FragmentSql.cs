@@ -51,12 +51,14 @@ namespace Devart.Common.Entity
 	}
 
 	// The symbol an input variable stands for: a quoted alias in a FROM clause, or, for a join, the
-	// symbols of the joined inputs by variable name.
+	// symbols of the joined inputs by variable name. Columns renamed in a wrapped join are mapped.
 	internal class DistinctData : FragmentSql
 	{
 		internal readonly string Name;
 
 		internal readonly Dictionary<string, DistinctData> Children;
+
+		internal Dictionary<string, string> Columns;
 
 		internal DistinctData(string name)
 		{

@@ -107,15 +107,19 @@ namespace Devart.Data.MySql.Entity
       return result;
     }
 
+    /// <summary>
+    /// MySQL's bit operators work on unsigned 64-bit values, so the results are cast back to signed
+    /// integers: ~5 is -6, not 18446744073709551610.
+    /// </summary>
     FragmentSql HandleFunctionBitwiseAnd(EntitySqlGenerator sqlgen, DbFunctionExpression e)
     {
       SqlBuilder result = new SqlBuilder();
 
-      result.Append("(");
+      result.Append("CAST((");
       result.Append(e.Arguments[0].Accept(sqlgen));
       result.Append(" & ");
       result.Append(e.Arguments[1].Accept(sqlgen));
-      result.Append(")");
+      result.Append(") AS SIGNED)");
 
       return result;
     }
@@ -124,11 +128,11 @@ namespace Devart.Data.MySql.Entity
     {
       SqlBuilder result = new SqlBuilder();
 
-      result.Append("(");
+      result.Append("CAST((");
       result.Append(e.Arguments[0].Accept(sqlgen));
       result.Append(" | ");
       result.Append(e.Arguments[1].Accept(sqlgen));
-      result.Append(")");
+      result.Append(") AS SIGNED)");
 
       return result;
     }
@@ -137,11 +141,11 @@ namespace Devart.Data.MySql.Entity
     {
       SqlBuilder result = new SqlBuilder();
 
-      result.Append("(");
+      result.Append("CAST((");
       result.Append(e.Arguments[0].Accept(sqlgen));
       result.Append(" ^ ");
       result.Append(e.Arguments[1].Accept(sqlgen));
-      result.Append(")");
+      result.Append(") AS SIGNED)");
 
       return result;
     }
@@ -150,16 +154,16 @@ namespace Devart.Data.MySql.Entity
     {
       SqlBuilder result = new SqlBuilder();
 
-      result.Append("( ~ ");
+      result.Append("CAST(( ~ ");
       result.Append(e.Arguments[0].Accept(sqlgen));
-      result.Append(")");
+      result.Append(") AS SIGNED)");
 
       return result;
     }    
 
     /// <summary>
-    /// MICROSECOND returns 0..999999, so dividing by 1000 gives milliseconds; MySQL's "/" yields a
-    /// decimal, so 999999 gives 999.999 rather than 999.
+    /// MICROSECOND returns 0..999999, so the integer division by 1000 gives milliseconds: 999999
+    /// gives 999.
     /// </summary>
     FragmentSql HandleFunctionMilliSecond(EntitySqlGenerator sqlgen, DbFunctionExpression e)
     {
@@ -168,7 +172,7 @@ namespace Devart.Data.MySql.Entity
 
       result.Append("MICROSECOND(");
       result.Append(e.Arguments[0].Accept(sqlgen));
-      result.Append(") / 1000)");
+      result.Append(") DIV 1000)");
 
       return result;
     }
@@ -256,9 +260,9 @@ namespace Devart.Data.MySql.Entity
         // A new translator is built for each query rather than reusing the shared instance, so
         // per-query generator state is not shared between calls.
         command.CommandText = new MySqlFunctionTranslator().GenerateSql((DbQueryCommandTree)tree, out columns);
-        // Queries hand the decorator their result column names; modification commands (below) hand
-        // it the returning column types instead.
-        return new MySqlCommandDecorator(command, columns, null);
+        // Queries hand the decorator their result column names and types; modification commands
+        // (below) hand it the returning column types only.
+        return new MySqlCommandDecorator(command, columns, EntitySqlGenerator.GetColumnTypes(((DbQueryCommandTree)tree).Query));
       }
       else
       {
@@ -311,6 +315,9 @@ namespace Devart.Data.MySql.Entity
       MySqlFragmentSql s2 = (MySqlFragmentSql)ProcessArgument(e.Input.Expression, e.Input.VariableName, e.Input.VariableType, out outerDistinctData);
       if (!IsCompatibleWithLimitExpression(s2, e.ExpressionKind))
         s2 = (MySqlFragmentSql)ProcessArgument(s2, e.Input.VariableName, e.Input.VariableType, out outerDistinctData);
+      // The offset counts rows in the order of the Skip's own sort keys.
+      PostprocessArgument(s2, e.Input.VariableName, outerDistinctData, true);
+      AddSortKeys(s2, e.SortOrder);
 
       LimitData limitData;
 
@@ -390,10 +397,7 @@ namespace Devart.Data.MySql.Entity
           break;
         case PrimitiveTypeKind.Double:
         case PrimitiveTypeKind.Single:
-          // MySQL's CAST does not accept a float target here, so the value is cast to signed and
-          // then "+ 0.0" turns the result back into a floating value. Any fractional part is lost
-          // by the integer cast.
-          suffix = " as signed) + 0.0";
+          suffix = " as double)";
           break;
         case PrimitiveTypeKind.Decimal:
           suffix = " as decimal)";
