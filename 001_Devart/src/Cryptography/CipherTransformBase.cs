@@ -76,9 +76,9 @@ namespace Devart.Cryptography
 			{
 				throw new ArgumentOutOfRangeException("Negative offset is invalid");
 			}
-			// Rejects empty input, counts that are not multiples of BlockSize, and counts longer
-			// than the buffer.
-			if (inputCount <= 0 || inputCount % cipherEngine.BlockSize != 0 || inputCount > inputBuffer.Length)
+			// Rejects empty input, counts that are not multiples of the block size in bytes, and
+			// counts longer than the buffer.
+			if (inputCount <= 0 || inputCount % (cipherEngine.BlockSize / 8) != 0 || inputCount > inputBuffer.Length)
 			{
 				throw new ArgumentException("Invalid input arguments");
 			}

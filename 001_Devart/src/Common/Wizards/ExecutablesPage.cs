@@ -24,7 +24,7 @@ namespace Devart.Common.Wizards
 			this.InitializeComponent();
 			// The designer subtitle holds a {0} placeholder, so it is formatted with the provider
 			// name only after InitializeComponent has set it.
-			lbHeaderSubtitle.Text = string.Format(lbHeaderSubtitle.Text, ((LicenseWizard) base.Wizard).ProviderName());
+			lbHeaderSubtitle.Text = string.Format(lbHeaderSubtitle.Text, ((LicenseWizard) base.Wizard).ProviderName);
 		}
 
 		protected override void Dispose(bool disposing)
@@ -43,10 +43,10 @@ namespace Devart.Common.Wizards
 				LicenseWizard licenseWizard = (LicenseWizard) base.Wizard;
 				// Entries are cleared first so that going back and forward again does not add the
 				// same names twice.
-				licenseWizard.LicenseEntries().Clear();
+				licenseWizard.LicenseEntries.Clear();
 				for (int i = 0; i < executablesList.Items.Count; i++)
 				{
-					licenseWizard.LicenseEntries().Add(executablesList.Items[i]);
+					licenseWizard.LicenseEntries.Add(executablesList.Items[i]);
 				}
 			}
 			// When the next page is the finish page, leaving forward writes the license files and

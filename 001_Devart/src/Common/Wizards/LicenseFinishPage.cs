@@ -119,7 +119,7 @@ namespace Devart.Common.Wizards
 		/// </summary>
 		protected override bool OnDeactivate(bool forward) 
 		{
-			 ((LicenseWizard)Wizard).BuildSolution(	this.cbRebuild.Checked);
+			 ((LicenseWizard)Wizard).BuildSolution = this.cbRebuild.Checked;
 			return base.OnDeactivate(forward);
 		}
 

@@ -52,8 +52,8 @@ namespace Devart.Common.Wizards
 					summary.Append("\r\n");
 					summary.Append("\r\n");
 				}
-				Type licensedType = ((LicenseWizard) base.Wizard).LicensedType();
-				summary.Append(string.Format("Add {0} license information to licenses.licx\r\n    ", ((LicenseWizard) base.Wizard).ProviderName()));
+				Type licensedType = ((LicenseWizard) base.Wizard).LicensedType;
+				summary.Append(string.Format("Add {0} license information to licenses.licx\r\n    ", ((LicenseWizard) base.Wizard).ProviderName));
 				// The line reads "FullName, assembly FullName", which is the assembly-qualified
 				// form used in licenses.licx.
 				summary.Append(licensedType.FullName);
@@ -69,12 +69,12 @@ namespace Devart.Common.Wizards
 				summary.Append("\r\n");
 				// Executable permissions are listed only for action codes 2 and 3, and only when
 				// at least one entry exists.
-				if (((LicenseWizard) base.Wizard).ActionCode() == 2 || ((LicenseWizard) base.Wizard).ActionCode() == 3)
+				if (((LicenseWizard) base.Wizard).ActionCode == 2 || ((LicenseWizard) base.Wizard).ActionCode == 3)
 				{
-					System.Collections.ArrayList entries = ((LicenseWizard) base.Wizard).LicenseEntries();
+					System.Collections.ArrayList entries = ((LicenseWizard) base.Wizard).LicenseEntries;
 					if (entries.Count > 0)
 					{
-						string configPath = ((LicenseWizard) base.Wizard).LicensesConfigPath();
+						string configPath = ((LicenseWizard) base.Wizard).LicensesConfigPath;
 						if (configPath == null || !File.Exists(configPath))
 						{
 							summary.Append("Create new licenses.config in directory\r\n    ");

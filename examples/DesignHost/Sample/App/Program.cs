@@ -1,0 +1,10 @@
+namespace App
+{
+  static class Program
+  {
+    static void Main()
+    {
+      System.Console.WriteLine(new Library.Customers().ConnectionString);
+    }
+  }
+}

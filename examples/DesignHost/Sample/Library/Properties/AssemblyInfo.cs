@@ -1,0 +1,1 @@
+[assembly: System.Reflection.AssemblyDescription("Class library of the sample solution")]
