@@ -12,6 +12,7 @@ namespace Devart.Common.Web
 	{
     public DataPagingMode Paging;
     private DbCommand recordCountCommand;
+    private DataSourceSelectArguments selectArguments;
 
     protected DbSqlDataSourceView(DbSqlDataSource owner, string name, HttpContext context)
       : base(owner, name, context)
@@ -20,9 +21,12 @@ namespace Devart.Common.Web
 
     protected override IEnumerable ExecuteSelect(DataSourceSelectArguments arguments)
     {
+      // Mono's SqlDataSourceView refuses a row window whatever CanPage says, so for Auto paging it
+      // gets the sort only and the window is read from SelectArguments.
+      selectArguments = arguments;
       // The select must run first: the count command reads FOUND_ROWS() left by this select on the
       // same connection.
-      IEnumerable result = base.ExecuteSelect(arguments);
+      IEnumerable result = base.ExecuteSelect(Paging == DataPagingMode.Auto ? new DataSourceSelectArguments(arguments.SortExpression) : arguments);
       if (Paging == DataPagingMode.Auto)
         arguments.TotalRowCount = GetRecordCount();
       return result;
@@ -54,6 +58,11 @@ namespace Devart.Common.Web
         // or the next count throws.
         recordCountCommand = null;
       }
+    }
+
+    protected DataSourceSelectArguments SelectArguments
+    {
+      get { return selectArguments; }
     }
 
     protected void SetRecordCountCommand(DbCommand commmand)

@@ -60,8 +60,9 @@ namespace Devart.Data.MySql.Web
             }
 
             // LIMIT start, count taken from the requested page. For example, page 3 with 10 rows
-            // per page gives start 20, count 10.
-            statement.Limit = new MySqlSelectLimit(e.Arguments.StartRowIndex, e.Arguments.MaximumRows);
+            // per page gives start 20, count 10. A select without a page reads all rows.
+            if (SelectArguments.MaximumRows > 0)
+              statement.Limit = new MySqlSelectLimit(SelectArguments.StartRowIndex, SelectArguments.MaximumRows);
             // Makes the server count all matching rows despite LIMIT, for FOUND_ROWS() to return.
             statement.SelectOptions |= MySqlSelectOption.SqlCalcFoundRows;
             e.Command.CommandText = statement.ToString();
