@@ -6,6 +6,16 @@ namespace Backend.Tests
   // Creates a fresh database from a script and hands out connections to it.
   static class Database
   {
+    // The System.Web host's part, before any test reads configuration: Mono's System.Web then
+    // takes it from the hosted application's web.config (a copy of App.config).
+    [System.Runtime.CompilerServices.ModuleInitializer]
+    internal static void HostAspNet()
+    {
+      AppDomain.CurrentDomain.SetData(".:!MonoAspNetHostedApp!:.", "yes");
+      AppDomain.CurrentDomain.SetData(".appPath", AppDomain.CurrentDomain.BaseDirectory);
+      AppDomain.CurrentDomain.SetData(".appVPath", "/");
+    }
+
     public const string Server = "Host=localhost;User Id=backend;Password=backend";
 
     public static MySqlConnection Create(string name, string script)
@@ -17,5 +27,13 @@ namespace Backend.Tests
       command.ExecuteNonQuery();
       return connection;
     }
+  }
+}
+
+namespace System.Runtime.CompilerServices
+{
+  [AttributeUsage(AttributeTargets.Method)]
+  sealed class ModuleInitializerAttribute : Attribute
+  {
   }
 }
