@@ -117,18 +117,21 @@ namespace CrmDemo {
 
     /// <summary>
     /// AddNew makes the new row current before the dialog opens, so the editor binds to it.
-    /// Cancelling the dialog discards the row.
+    /// Cancelling the dialog discards the row; so does a failed save, after its message is shown.
     /// </summary>
     protected virtual bool NewRow() {
       dataLink.AddNew();
       if (ShowEditForm(true) == DialogResult.OK) {
-        dataLink.EndEdit();
-        return true;
+        try {
+          dataLink.EndEdit();
+          return true;
+        }
+        catch (Exception e) {
+          MessageBox.Show(e.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+        }
       }
-      else {
-        dataLink.CancelEdit();
-        return false;
-      }
+      dataLink.CancelEdit();
+      return false;
     }
 
     /// <summary>

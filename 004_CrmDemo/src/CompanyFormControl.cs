@@ -115,6 +115,7 @@ namespace CrmDemo {
       this.primaryContactComboBox.DataBindings.Add(new Binding("SelectedValue", this.dataLink, "PrimaryContact", true));
       this.primaryContactComboBox.DataSource = this.contactLink;
       this.primaryContactComboBox.DisplayMember = "LastName";
+      this.primaryContactComboBox.FormattingEnabled = true;
       this.primaryContactComboBox.DropDownStyle = ComboBoxStyle.DropDownList;
       this.primaryContactComboBox.Location = new Point(86, 62);
       this.primaryContactComboBox.Name = "primaryContactComboBox";
@@ -237,12 +238,12 @@ namespace CrmDemo {
       this.countryLabel.TabIndex = 25;
       this.countryLabel.Text = "Country:";
       this.AutoScaleDimensions = new SizeF(6F, 13F);
+      this.Controls.Add(this.primaryContactLabel);
+      this.Controls.Add(this.primaryContactComboBox);
       this.Controls.Add(this.companyIDLabel);
       this.Controls.Add(this.companyIDTextBox);
       this.Controls.Add(this.companyNameLabel);
       this.Controls.Add(this.companyNameTextBox);
-      this.Controls.Add(this.primaryContactLabel);
-      this.Controls.Add(this.primaryContactComboBox);
       this.Controls.Add(this.webLabel);
       this.Controls.Add(this.webTextBox);
       this.Controls.Add(this.emailLabel);

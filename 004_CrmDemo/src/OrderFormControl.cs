@@ -82,6 +82,7 @@ namespace CrmDemo {
       this.companyIDComboBox.DataBindings.Add(new Binding("SelectedValue", this.dataLink, "CompanyID", true));
       this.companyIDComboBox.DataSource = this.companyLink;
       this.companyIDComboBox.DisplayMember = "CompanyName";
+      this.companyIDComboBox.FormattingEnabled = true;
       this.companyIDComboBox.DropDownStyle = ComboBoxStyle.DropDownList;
       this.companyIDComboBox.Location = new Point(327, 12);
       this.companyIDComboBox.Name = "companyIDComboBox";
@@ -100,6 +101,7 @@ namespace CrmDemo {
       this.contactIDComboBox.DataBindings.Add(new Binding("SelectedValue", this.dataLink, "ContactID", true));
       this.contactIDComboBox.DataSource = this.contactLink;
       this.contactIDComboBox.DisplayMember = "LastName";
+      this.contactIDComboBox.FormattingEnabled = true;
       this.contactIDComboBox.DropDownStyle = ComboBoxStyle.DropDownList;
       this.contactIDComboBox.Location = new Point(327, 37);
       this.contactIDComboBox.Name = "contactIDComboBox";
@@ -112,14 +114,14 @@ namespace CrmDemo {
       this.contactIDLabel.TabIndex = 7;
       this.contactIDLabel.Text = "Contact:";
       this.AutoScaleDimensions = new SizeF(6F, 13F);
-      this.Controls.Add(this.orderIDLabel);
-      this.Controls.Add(this.orderIDTextBox);
-      this.Controls.Add(this.orderDateLabel);
-      this.Controls.Add(this.orderDateTextBox);
       this.Controls.Add(this.companyIDLabel);
       this.Controls.Add(this.companyIDComboBox);
       this.Controls.Add(this.contactIDLabel);
       this.Controls.Add(this.contactIDComboBox);
+      this.Controls.Add(this.orderIDLabel);
+      this.Controls.Add(this.orderIDTextBox);
+      this.Controls.Add(this.orderDateLabel);
+      this.Controls.Add(this.orderDateTextBox);
       this.Name = "OrderFormControl";
       this.Size = new Size(494, 70);
       ((System.ComponentModel.ISupportInitialize)(this.dataLink)).EndInit();

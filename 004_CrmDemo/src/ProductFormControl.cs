@@ -79,6 +79,7 @@ namespace CrmDemo {
       this.categoryIDComboBox.DataBindings.Add(new Binding("SelectedValue", this.dataLink, "CategoryID", true));
       this.categoryIDComboBox.DataSource = this.categoryLink;
       this.categoryIDComboBox.DisplayMember = "CategoryName";
+      this.categoryIDComboBox.FormattingEnabled = true;
       this.categoryIDComboBox.DropDownStyle = ComboBoxStyle.DropDownList;
       this.categoryIDComboBox.Location = new Point(327, 12);
       this.categoryIDComboBox.Name = "categoryIDComboBox";
@@ -102,12 +103,12 @@ namespace CrmDemo {
       this.priceLabel.TabIndex = 7;
       this.priceLabel.Text = "Price:";
       this.AutoScaleDimensions = new SizeF(6F, 13F);
+      this.Controls.Add(this.categoryIDLabel);
+      this.Controls.Add(this.categoryIDComboBox);
       this.Controls.Add(this.productIDLabel);
       this.Controls.Add(this.productIDTextBox);
       this.Controls.Add(this.productNameLabel);
       this.Controls.Add(this.productNameTextBox);
-      this.Controls.Add(this.categoryIDLabel);
-      this.Controls.Add(this.categoryIDComboBox);
       this.Controls.Add(this.priceLabel);
       this.Controls.Add(this.priceTextBox);
       this.Name = "ProductFormControl";

@@ -13,6 +13,7 @@ namespace Devart.Data
     private static readonly List<WeakReference> synchronizedLinks = new List<WeakReference>();
     private bool synchronized;
     private object joinedSource;
+    private int pendingIndex = -1;
     private object owner;
 
     public string Name { get; set; }
@@ -41,6 +42,7 @@ namespace Devart.Data
     {
       var item = base.AddNew();
       Position = IndexOf(item);
+      pendingIndex = Position;
       return item;
     }
 
@@ -54,6 +56,15 @@ namespace Devart.Data
     // moving the group, which would end the edit of a pending new row.
     protected override void OnListChanged(ListChangedEventArgs e)
     {
+      // The data view reports a committed new row as added a second time, and a grid would show
+      // it twice: the second report becomes a change of that row.
+      if (e.ListChangedType == ListChangedType.ItemAdded && e.NewIndex == pendingIndex)
+      {
+        pendingIndex = -1;
+        e = new ListChangedEventArgs(ListChangedType.ItemChanged, e.NewIndex);
+      }
+      else if (e.ListChangedType == ListChangedType.ItemDeleted || e.ListChangedType == ListChangedType.Reset)
+        pendingIndex = -1;
       var source = joinedSource;
       if (e.ListChangedType == ListChangedType.Reset)
         joinedSource = null;

@@ -110,6 +110,18 @@ namespace Backend.Tests
       return File.ReadAllText(Path.Combine(Path.GetTempPath(), "error.html"));
     }
 
+    // Closes the message box of an error and hands back its text.
+    private static Func<string> ErrorMessage()
+    {
+      string message = null;
+      When(f => f.Text == "Error", f =>
+      {
+        message = Field<string>(f, "msgbox_text");
+        f.Close();
+      });
+      return () => message;
+    }
+
     // Fills the editor of the edit dialog the way a user types, then presses OK or Cancel.
     private void Edit(string button, params string[] fields)
     {
@@ -188,14 +200,37 @@ namespace Backend.Tests
       Assert.Contains("The database ", ErrorPage());
     }
   
+    [Theory]
+    [InlineData(1, "primaryContactComboBox", 3)]
+    [InlineData(2, "companyIDComboBox", 2)]
+    [InlineData(3, "categoryIDComboBox", 2)]
+    public void EditorsShowTheLookUpOfTheSelectedRow(int item, string comboBox, int value)
+    {
+      Connect();
+      var page = Page(item);
+      page.dataLink.Position = item == 1 ? 1 : 2;
+      object shown = null;
+      When(f => f is EditForm, f =>
+      {
+        shown = Field<ComboBox>(f.Controls.OfType<BaseControl>().Single(), comboBox).SelectedValue;
+        Field<Button>(f, "btCancel").PerformClick();
+      });
+      Click(page, "btEdit_Click");
+      Assert.Equal(value, shown);
+    }
+
     [Fact]
     public void CreateEditAndDeleteReachMySql()
     {
       Connect();
       var page = Page(0);
+      Edit("btCancel", "contactIDTextBox", "8");
+      Click(page, "btCreate_Click");
+      Assert.Equal(4, page.dataLink.Count);
       Edit("btOK", "contactIDTextBox", "9", "lastNameTextBox", "Young");
       Click(page, "btCreate_Click");
       Assert.Equal("Young", Scalar("SELECT LastName FROM personcontact WHERE ContactID = 9"));
+      Assert.Equal(5, Field<DataGridView>(page, "grid").Rows.Count);
       page.dataLink.Position = 1;
       Edit("btOK", "firstNameTextBox", "Annie");
       Click(page, "btEdit_Click");
@@ -205,6 +240,67 @@ namespace Backend.Tests
       Assert.Equal(0L, Scalar("SELECT COUNT(*) FROM personcontact WHERE ContactID = 9"));
       Assert.Equal("Record deleted successfully.", Status("toolStripStatusLabel2"));
       Assert.Equal(4, page.dataLink.Count);
+    }
+  
+    [Fact]
+    public void RejectedEditShowsTheServerMessageAndIsUndone()
+    {
+      Connect();
+      var page = Page(1);
+      var message = ErrorMessage();
+      Edit("btOK", "companyNameTextBox", new string('x', 80));
+      Click(page, "btEdit_Click");
+      Assert.Contains("too long", message());
+      Assert.Equal("Harbour Traders", Scalar("SELECT CompanyName FROM company WHERE CompanyID = 1"));
+      Assert.Equal("Harbour Traders", ((DataRowView)page.dataLink.Current)["CompanyName"]);
+    }
+
+    [Fact]
+    public void RejectedNewRowShowsTheMessageAndIsDropped()
+    {
+      Connect();
+      var page = Page(3);
+      var message = ErrorMessage();
+      Edit("btOK", "productIDTextBox", "1", "productNameTextBox", "Black tea");
+      Click(page, "btCreate_Click");
+      Assert.Contains("ProductID", message());
+      Assert.Equal(5, page.dataLink.Count);
+      Assert.Equal(0L, Scalar("SELECT COUNT(*) FROM products WHERE ProductName = 'Black tea'"));
+    }
+
+    [Fact]
+    public void MissingTableShowsTheTablePageAndCreateRebuildsIt()
+    {
+      Scalar("DROP TABLE orders");
+      Connect();
+      Assert.Contains("orders' doesn't exist", ErrorPage());
+      Assert.Contains("The table ", ErrorPage());
+      Call(form, "webBrowser_Navigating", new CreateLink(), new WebBrowserNavigatingEventArgs(new Uri("file:///tmp/create"), ""));
+      Assert.Equal(4L, Scalar("SELECT COUNT(*) FROM orders"));
+      Assert.Equal(4, Field<CrmDemoDataSet>(form, "crmDemoDataSet").Orders.Rows.Count);
+      Assert.False(Field<WebBrowser>(form, "webBrowser").Visible);
+    }
+
+    // The create link of the error page: under Mono the browser has no engine and shows no page.
+    private class CreateLink : WebBrowser
+    {
+      public override string StatusText { get { return "file:///tmp/create"; } }
+    }
+
+    [Fact]
+    public void DatabaseScriptsBuildCrmDemoFromNothing()
+    {
+      connection.ConnectionString = Database.Server + ";Database=crm_missing";
+      Connect();
+      Assert.Contains("Unknown database 'crm_missing'", ErrorPage());
+      connection.Database = "mysql";
+      connection.Open();
+      Field<MySqlScript>(form, "scriptBase").Execute();
+      connection.Database = "crm_demo";
+      Field<MySqlScript>(form, "scriptTables").Execute();
+      Call(form, "OpenTables");
+      Assert.Equal("crm_demo", connection.Database);
+      Assert.Equal(5, Field<CrmDemoDataSet>(form, "crmDemoDataSet").Products.Rows.Count);
     }
   }
 }
