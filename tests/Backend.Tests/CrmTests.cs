@@ -19,9 +19,17 @@ namespace Backend.Tests
     private readonly MainForm form = new MainForm();
     private readonly MySqlConnection connection;
 
+    private static bool created;
+
+    // The database is made once and its tables anew for each test: dropping the database each
+    // time would race with pooled sessions of the last test that still select it.
     public CrmTests()
     {
-      Database.Create(Name, Field<MySqlScript>(form, "scriptTables").ScriptText).Close();
+      var script = Field<MySqlScript>(form, "scriptTables").ScriptText;
+      if (!created)
+        Database.Create(Name, "").Close();
+      created = true;
+      Scalar("DROP TABLE IF EXISTS company, personcontact, productcategories, products, orders, order_details; " + script);
       connection = Field<MySqlConnection>(form, "connection");
       connection.ConnectionString = Database.Server + ";Database=" + Name;
       form.Show();
