@@ -2,11 +2,15 @@
 // program through the EnvDTE stand-in and starts each job from a button (or from the job named on
 // the command line).
 using System;
+using System.ComponentModel;
+using System.ComponentModel.Design;
 using System.Data;
+using System.Data.Common;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Devart.Common.Addin;
+using Devart.Common.Design;
 using Devart.Common.Wizards;
 using Devart.Data.MySql;
 using Hosts.Ide;
@@ -19,7 +23,8 @@ static class Program
   static void Main(string[] args)
   {
     dte = new StandInDte(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Sample", "Sample.sln"));
-    var jobs = new[] { Tuple.Create("problems", "Problems and license wizard", (Action)ShowProblems) };
+    var jobs = new[] { Tuple.Create("problems", "Problems and license wizard", (Action)ShowProblems),
+      Tuple.Create("adapter", "Data adapter designer", (Action)ShowAdapterDesigner) };
     var job = jobs.FirstOrDefault(item => args.Length > 0 && item.Item1 == args[0]);
     if (job != null)
     {
@@ -44,7 +49,7 @@ static class Program
     }
     catch (Exception e)
     {
-      MessageBox.Show(e.ToString(), "Design host", MessageBoxButtons.OK, MessageBoxIcon.Error);
+      MessageBox.Show(e.Message, "Design host", MessageBoxButtons.OK, MessageBoxIcon.Error);
     }
   }
 
@@ -54,10 +59,77 @@ static class Program
   {
     var form = new Form { Text = "License problems", Width = 580, Height = 220 };
     ShowGrid(form);
+    ShowDialog(form);
+  }
+
+  const string SampleDatabase = "Host=localhost;Port=3306;User Id=backend;Password=backend;Database=design_sample";
+
+  static void ShowDialog(Form form)
+  {
     if (Application.MessageLoop)
       form.ShowDialog();
     else
       Application.Run(form);
+  }
+
+  // A design surface holding a connection and a data adapter, with the verbs of the selected
+  // component as buttons; Fill and "Add, Update" run the adapter's commands.
+  static void ShowAdapterDesigner()
+  {
+    using (var setup = new MySqlConnection(SampleDatabase.Replace("Database=design_sample", "")))
+    {
+      setup.Open();
+      new MySqlCommand("CREATE DATABASE IF NOT EXISTS design_sample; CREATE TABLE IF NOT EXISTS design_sample.customer " +
+        "(id INT AUTO_INCREMENT PRIMARY KEY, name VARCHAR(50) NOT NULL, city VARCHAR(50))", setup).ExecuteNonQuery();
+    }
+    var surface = new DesignSurface();
+    surface.BeginLoad(typeof(Form));
+    var host = (IDesignerHost)surface.GetService(typeof(IDesignerHost));
+    host.Container.Add(new MySqlConnection(SampleDatabase), "mySqlConnection1");
+    var adapter = new MySqlDataAdapter();
+    host.Container.Add(adapter, "mySqlDataAdapter1");
+    var form = new Form { Text = "Data adapter designer", Width = 700, Height = 480 };
+    var components = new ListBox { Left = 8, Top = 8, Width = 200, Height = 150 };
+    var verbs = new FlowLayoutPanel { Left = 8, Top = 166, Width = 200, Height = 100 };
+    var commands = new TextBox { Left = 216, Top = 8, Width = 460, Height = 150, Multiline = true, ReadOnly = true, ScrollBars = ScrollBars.Both };
+    var rows = new DataGridView { Left = 216, Top = 166, Width = 460, Height = 230, ReadOnly = true };
+    var table = new DataTable();
+    var fill = new Button { Text = "Fill", Left = 216, Top = 404 };
+    var name = new TextBox { Left = 300, Top = 404, Width = 120 };
+    var city = new TextBox { Left = 426, Top = 404, Width = 120 };
+    var update = new Button { Text = "Add, Update", Left = 552, Top = 404, Width = 100 };
+    Action refresh = () =>
+    {
+      components.Items.Clear();
+      foreach (IComponent component in host.Container.Components)
+        if (component != host.RootComponent)
+          components.Items.Add(component.Site.Name);
+      commands.Text = string.Join(Environment.NewLine, new[] { adapter.SelectCommand, adapter.InsertCommand, adapter.UpdateCommand, adapter.DeleteCommand }
+        .Select(command => command == null ? "(none)" : command.Site.Name + ": " + command.CommandText + " [" + string.Join(", ",
+          command.Parameters.Cast<DbParameter>().Select(parameter => parameter.ParameterName + "=" + parameter.SourceColumn)) + "]"));
+    };
+    components.SelectedIndexChanged += (sender, e) =>
+    {
+      verbs.Controls.Clear();
+      var designer = host.GetDesigner(host.Container.Components[(string)components.SelectedItem]);
+      foreach (DesignerVerb verb in designer.Verbs)
+      {
+        var button = new Button { Text = verb.Text, Width = 190 };
+        button.Click += (s, a) => Run(() => { verb.Invoke(); refresh(); });
+        verbs.Controls.Add(button);
+      }
+    };
+    fill.Click += (sender, e) => Run(() => { table.Clear(); adapter.Fill(table); rows.DataSource = table; });
+    update.Click += (sender, e) => Run(() =>
+    {
+      table.Rows.Add(null, name.Text, city.Text);
+      adapter.Update(table);
+      table.Clear();
+      adapter.Fill(table);
+    });
+    form.Controls.AddRange(new Control[] { components, verbs, commands, rows, fill, name, city, update });
+    refresh();
+    ShowDialog(form);
   }
 
   static void ShowGrid(Form form)
