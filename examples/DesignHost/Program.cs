@@ -13,6 +13,7 @@ using Devart.Common.Addin;
 using Devart.Common.Design;
 using Devart.Common.Wizards;
 using Devart.Data.MySql;
+using Devart.Data.MySql.Design;
 using Hosts.Ide;
 
 static class Program
@@ -24,7 +25,9 @@ static class Program
   {
     dte = new StandInDte(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Sample", "Sample.sln"));
     var jobs = new[] { Tuple.Create("problems", "Problems and license wizard", (Action)ShowProblems),
-      Tuple.Create("adapter", "Data adapter designer", (Action)ShowAdapterDesigner) };
+      Tuple.Create("adapter", "Data adapter designer", (Action)ShowAdapterDesigner),
+      Tuple.Create("connection", "Connection editor", (Action)ShowConnectionEditor),
+      Tuple.Create("generator", "Typed DataSet generator", (Action)RunGenerator) };
     var job = jobs.FirstOrDefault(item => args.Length > 0 && item.Item1 == args[0]);
     if (job != null)
     {
@@ -82,9 +85,7 @@ static class Program
       new MySqlCommand("CREATE DATABASE IF NOT EXISTS design_sample; CREATE TABLE IF NOT EXISTS design_sample.customer " +
         "(id INT AUTO_INCREMENT PRIMARY KEY, name VARCHAR(50) NOT NULL, city VARCHAR(50))", setup).ExecuteNonQuery();
     }
-    var surface = new DesignSurface();
-    surface.BeginLoad(typeof(Form));
-    var host = (IDesignerHost)surface.GetService(typeof(IDesignerHost));
+    var host = NewHost();
     host.Container.Add(new MySqlConnection(SampleDatabase), "mySqlConnection1");
     var adapter = new MySqlDataAdapter();
     host.Container.Add(adapter, "mySqlDataAdapter1");
@@ -129,6 +130,52 @@ static class Program
     });
     form.Controls.AddRange(new Control[] { components, verbs, commands, rows, fill, name, city, update });
     refresh();
+    ShowDialog(form);
+  }
+
+  // A design surface for a form of the App project, as Visual Studio opens one.
+  static IDesignerHost NewHost()
+  {
+    var surface = new DesignSurface();
+    ((IServiceContainer)surface.GetService(typeof(IServiceContainer))).AddService(typeof(EnvDTE.ProjectItem),
+      dte.Solution.Item("App").ProjectItems.Item("Program.cs"));
+    surface.BeginLoad(typeof(Form));
+    return (IDesignerHost)surface.GetService(typeof(IDesignerHost));
+  }
+
+  // The connection editor for a new connection; its "..." button opens the certificate dialog.
+  // The result is shown and opened.
+  static void ShowConnectionEditor()
+  {
+    var connection = new DesignConnection("Host=localhost;User Id=backend", null, null, SourceType.InlineConnection, null, null);
+    using (var editor = new MySqlConnectionEditor(NewHost()) { DesignConnection = connection })
+      if (editor.ShowDialog() != DialogResult.OK)
+        return;
+    using (var opened = new MySqlConnection(connection.ConnectionString))
+    {
+      opened.Open();
+      MessageBox.Show("Name: " + connection.Name + "\nSource: " + connection.SourceType + "\nConnection string: " +
+        connection.ConnectionString + "\nOpened, server " + opened.ServerVersion + ", database " + opened.Database, "Connection editor");
+    }
+  }
+
+  // Visual Studio's custom tool call for App/CustomerDataSet.xsd: the code goes beside it.
+  static void RunGenerator()
+  {
+    var item = dte.Solution.Item("App").ProjectItems.Item("CustomerDataSet.xsd");
+    string path = item.get_FileNames(1);
+    var output = new IntPtr[1];
+    uint length;
+    if (new MySqlDataSetGenerator().Generate(path, File.ReadAllText(path), "App", output, out length, null) != 0)
+      throw new InvalidOperationException("The generator failed.");
+    var bytes = new byte[length];
+    System.Runtime.InteropServices.Marshal.Copy(output[0], bytes, 0, bytes.Length);
+    System.Runtime.InteropServices.Marshal.FreeCoTaskMem(output[0]);
+    string target = Path.ChangeExtension(path, ".Designer.cs");
+    File.WriteAllBytes(target, bytes);
+    var form = new Form { Text = target, Width = 800, Height = 600 };
+    form.Controls.Add(new TextBox { Dock = DockStyle.Fill, Multiline = true, ScrollBars = ScrollBars.Both, WordWrap = false,
+      Font = new System.Drawing.Font(System.Drawing.FontFamily.GenericMonospace, 9f), Text = System.Text.Encoding.UTF8.GetString(bytes) });
     ShowDialog(form);
   }
 
