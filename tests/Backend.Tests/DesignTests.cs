@@ -1,5 +1,8 @@
 using System;
+using System.CodeDom.Compiler;
 using System.Collections;
+using System.ComponentModel;
+using System.ComponentModel.Design;
 using System.Data;
 using System.IO;
 using System.Linq;
@@ -9,6 +12,7 @@ using Devart.Common.Addin;
 using Devart.Common.Design;
 using Devart.Common.Wizards;
 using Devart.Data.MySql;
+using Devart.Data.MySql.Design;
 using Hosts.Ide;
 using Xunit;
 
@@ -39,6 +43,34 @@ namespace Backend.Tests
       table.Columns.Add("Parameter1", typeof(object));
       table.Rows.Add(project, 2, "No license information", action, null);
       return table;
+    }
+
+    // A design surface for a form of the sample's App project.
+    private static IDesignerHost NewHost(StandInDte dte)
+    {
+      var surface = new DesignSurface();
+      ((IServiceContainer)surface.GetService(typeof(IServiceContainer))).AddService(typeof(EnvDTE.ProjectItem),
+        dte.Solution.Item("App").ProjectItems.Item("Program.cs"));
+      surface.BeginLoad(typeof(Form));
+      return (IDesignerHost)surface.GetService(typeof(IDesignerHost));
+    }
+
+    // Runs a modal dialog and acts on it, as a user would, once it is open.
+    private static void WithDialog<T>(Action<T> act, Action show) where T : Form
+    {
+      using (var timer = new Timer { Interval = 200 })
+      {
+        timer.Tick += (sender, e) =>
+        {
+          var form = Application.OpenForms.OfType<T>().FirstOrDefault();
+          if (form == null)
+            return;
+          timer.Stop();
+          act(form);
+        };
+        timer.Start();
+        show();
+      }
     }
 
     // Clicks Next on each page of the modal wizard, as a user would, until it closes.
@@ -117,6 +149,130 @@ namespace Backend.Tests
       string info, missed;
       Assert.Equal(1, checker.CreateLicenseBlock("Devart.Data.MySql.MySqlConnection", config, out info, out missed));
       Assert.Equal(9, checker.ValidateLicense(info, "Devart.Data.MySql.MySqlConnection", true, out missed));
+    }
+  
+    [Fact]
+    public void AdapterEditorGeneratesCommandsThatRunAndDropsRemovedOnes()
+    {
+      Database.Create("design_adapter", "CREATE TABLE customer (id INT AUTO_INCREMENT PRIMARY KEY, name VARCHAR(50) NOT NULL, city VARCHAR(50))").Close();
+      var host = NewHost(OpenSample());
+      host.Container.Add(new MySqlConnection(Database.Server + ";Database=design_adapter"), "connection1");
+      var adapter = new MySqlDataAdapter();
+      host.Container.Add(adapter, "adapter1");
+      var verb = host.GetDesigner(adapter).Verbs[0];
+      WithDialog<DataAdapterEditorForm>(editor =>
+      {
+        editor.tbCommands[0].Text = "SELECT * FROM customer";
+        editor.btGenerate.PerformClick();
+        editor.btOK.PerformClick();
+      }, verb.Invoke);
+      Assert.EndsWith("WHERE ((`id` = :p3))", adapter.UpdateCommand.CommandText);
+      Assert.Equal("adapter1InsertCommand", adapter.InsertCommand.Site.Name);
+      var table = new DataTable();
+      adapter.Fill(table);
+      table.Rows.Add(null, "Alice", "Riga");
+      adapter.Update(table);
+      table.Clear();
+      adapter.Fill(table);
+      table.Rows[0]["city"] = "Oslo";
+      adapter.Update(table);
+      adapter.SelectCommand.Connection.Open();
+      Assert.Equal("Oslo", new MySqlCommand("SELECT city FROM customer WHERE name = 'Alice'", adapter.SelectCommand.Connection).ExecuteScalar());
+      table.Rows[0].Delete();
+      adapter.Update(table);
+      Assert.Equal(0L, Convert.ToInt64(new MySqlCommand("SELECT COUNT(*) FROM customer", adapter.SelectCommand.Connection).ExecuteScalar()));
+      adapter.SelectCommand.Connection.Close();
+
+      WithDialog<DataAdapterEditorForm>(editor =>
+      {
+        editor.tbCommands[3].Text = "";
+        editor.btOK.PerformClick();
+      }, verb.Invoke);
+      Assert.Null(adapter.DeleteCommand);
+      Assert.Null(host.Container.Components["adapter1DeleteCommand"]);
+    }
+
+    [Fact]
+    public void ConnectionEditorGivesAStoredOrANewConnectionThatOpens()
+    {
+      var host = NewHost(OpenSample());
+      var stored = new DesignConnection("", null, null, SourceType.InlineConnection, null, null);
+      WithDialog<MySqlConnectionEditor>(editor =>
+      {
+        editor.cbConnections.SelectedIndex = 1;
+        editor.btOK.PerformClick();
+      }, () => new MySqlConnectionEditor(host) { DesignConnection = stored }.ShowDialog());
+      Assert.Equal("Sample", stored.Name);
+      Assert.Equal(SourceType.ConfigurationFile, stored.SourceType);
+      Assert.Contains("Database=design_sample", stored.ConnectionString);
+
+      var created = new DesignConnection("Host=localhost;User Id=backend", null, null, SourceType.InlineConnection, null, null);
+      WithDialog<MySqlConnectionEditor>(editor =>
+      {
+        editor.tbPassword.Text = "backend";
+        editor.btOK.PerformClick();
+      }, () => new MySqlConnectionEditor(host) { DesignConnection = created }.ShowDialog());
+      Assert.Equal(SourceType.InlineConnection, created.SourceType);
+      Assert.Null(created.StoredConnectionStringName);
+      using (var connection = new MySqlConnection(created.ConnectionString))
+      {
+        connection.Open();
+        Assert.Equal(ConnectionState.Open, connection.State);
+      }
+    }
+
+    [Fact]
+    public void CertificateDialogGivesFileStorageOrAnEmbeddedProjectResource()
+    {
+      var dte = OpenSample();
+      using (var form = new CertificateLocationForm(NewHost(dte)))
+      {
+        form.SetFullLocation("storage://My.server");
+        Assert.Equal(CertificateLocationForm.CertificateType.Storage, form.GetCertificateType());
+        Assert.Equal("storage://My.server", form.GetFullLocation());
+        form.SetFullLocation("/etc/client.pem");
+        Assert.Equal("file:///etc/client.pem", form.GetFullLocation());
+        string certificate = Path.Combine(Path.GetTempPath(), "design_client.pem");
+        File.WriteAllText(certificate, "-----BEGIN CERTIFICATE-----");
+        form.SetFullLocation("resource://" + certificate);
+        form.Show();
+        ((Button)form.Controls["btOk"]).PerformClick();
+        Assert.Equal("resource://" + certificate, form.GetFullLocation());
+      }
+      var app = dte.Solution.Item("App");
+      Assert.True(File.Exists(Path.Combine(Path.GetDirectoryName(app.FullName), "design_client.pem")));
+      Assert.Contains("<EmbeddedResource Include=\"design_client.pem\" />", File.ReadAllText(app.FullName));
+    }
+
+    // The runtime's MySqlDataSet and MySqlDataTable come with the CRM demo's runtime work; until
+    // then the output is compiled against the least declarations of them.
+    [Fact]
+    public void GeneratedDataSetCompilesOnTheProviderTypes()
+    {
+      string schema = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Sample", "App", "CustomerDataSet.xsd"));
+      var output = new IntPtr[1];
+      uint length;
+      var generator = new MySqlDataSetGenerator();
+      Assert.NotEqual(0, generator.Generate("Bad.xsd", "<schema", "App", output, out length, null));
+      Assert.Equal(0u, length);
+      Assert.Equal(0, generator.Generate("CustomerDataSet.xsd", schema, "App", output, out length, null));
+      var code = new byte[length];
+      System.Runtime.InteropServices.Marshal.Copy(output[0], code, 0, code.Length);
+      System.Runtime.InteropServices.Marshal.FreeCoTaskMem(output[0]);
+      var runtime = typeof(MySqlConnection).Assembly;
+      var parameters = new CompilerParameters(new[] { "System.dll", "System.Data.dll", "System.Xml.dll" }) { GenerateInMemory = true };
+      var sources = new[] { System.Text.Encoding.UTF8.GetString(code) }.ToList();
+      if (runtime.GetType("Devart.Data.MySql.MySqlDataTable") != null)
+        parameters.ReferencedAssemblies.Add(runtime.Location);
+      else
+        sources.Add("namespace Devart.Data.MySql { using System.Runtime.Serialization;" +
+          " public class MySqlDataSet : System.Data.DataSet { public MySqlDataSet() {} protected MySqlDataSet(SerializationInfo i, StreamingContext c) : base(i, c) {} }" +
+          " public class MySqlDataTable : System.Data.DataTable { public MySqlDataTable(string n) : base(n) {} protected MySqlDataTable(SerializationInfo i, StreamingContext c) : base(i, c) {} } }");
+      var result = new Microsoft.CSharp.CSharpCodeProvider().CompileAssemblyFromSource(parameters, sources.ToArray());
+      Assert.Empty(result.Errors.Cast<CompilerError>().Where(error => !error.IsWarning).Select(error => error.ToString()));
+      var dataSet = result.CompiledAssembly.GetType("App.CustomerDataSet");
+      Assert.Equal("Devart.Data.MySql.MySqlDataSet", dataSet.BaseType.FullName);
+      Assert.Equal("Devart.Data.MySql.MySqlDataTable", dataSet.GetNestedType("customerDataTable").BaseType.FullName);
     }
   }
 }
