@@ -1,6 +1,9 @@
 using System;
 using Devart.Data.MySql;
 
+// The tests share one display and one server: they run one at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Backend.Tests
 {
   // Creates a fresh database from a script and hands out connections to it.
