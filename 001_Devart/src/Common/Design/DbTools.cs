@@ -1,0 +1,124 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+using Microsoft.Win32;
+
+namespace Devart.Common.Design
+{
+	/// <summary>
+	/// The designer side of a call into the database tools: the provider's helper (a) and the
+	/// designer that answers for the host's services (b).
+	/// </summary>
+	internal abstract class c
+	{
+		internal abstract DbToolsProviderHelper a();
+
+		internal abstract IServiceProvider b();
+	}
+
+	internal class DbToolsCommandSource : c
+	{
+		private readonly IServiceProvider designer;
+		private readonly DbToolsProviderHelper provider;
+
+		public DbToolsCommandSource(IServiceProvider designer, DbToolsProviderHelper provider)
+		{
+			this.designer = designer;
+			this.provider = provider;
+		}
+
+		internal override DbToolsProviderHelper a()
+		{
+			return provider;
+		}
+
+		internal override IServiceProvider b()
+		{
+			return designer;
+		}
+	}
+
+	/// <summary>
+	/// What a provider tells the database tools: its tools' GUID and the registry value of its
+	/// "do not show again" box.
+	/// </summary>
+	public abstract class DbToolsProviderHelper
+	{
+		public abstract string DbToolsProviderGuid { get; }
+
+		public abstract string DbToolsDontShowKey { get; }
+
+		/// <summary>
+		/// The routine a stored procedure command calls: "CALL db.proc(1, 2)" gives "db.proc".
+		/// </summary>
+		internal virtual string a(string commandText)
+		{
+			string text = commandText.Trim();
+			if (text.StartsWith("CALL ", StringComparison.OrdinalIgnoreCase))
+				text = text.Substring(5).Trim();
+			int end = text.IndexOfAny(new char[] { '(', ' ', ';' });
+			return end < 0 ? text : text.Substring(0, end);
+		}
+	}
+
+	/// <summary>
+	/// Tells that the database tools are not installed. Its box, kept per key in the user's
+	/// registry, stops the tools' items from being offered again.
+	/// </summary>
+	internal class DownloadDialog : Form
+	{
+		private CheckBox cbDontShow;
+
+		private DownloadDialog()
+		{
+			Label label = new Label();
+			label.Text = "The database tools are not installed, so this command is not available.";
+			label.SetBounds(12, 12, 336, 36);
+			cbDontShow = new CheckBox();
+			cbDontShow.Text = "Do not offer the database tools' commands again";
+			cbDontShow.SetBounds(12, 52, 336, 24);
+			Button btOK = new Button();
+			btOK.Text = "OK";
+			btOK.DialogResult = DialogResult.OK;
+			btOK.SetBounds(273, 84, 75, 23);
+			Controls.AddRange(new Control[] { label, cbDontShow, btOK });
+			AcceptButton = btOK;
+			ClientSize = new Size(360, 119);
+			FormBorderStyle = FormBorderStyle.FixedDialog;
+			MinimizeBox = MaximizeBox = ShowInTaskbar = false;
+			StartPosition = FormStartPosition.CenterParent;
+			Text = "Database Tools";
+		}
+
+		public static bool CheckBoxValue(string key)
+		{
+			using (RegistryKey registryKey = Registry.CurrentUser.OpenSubKey(DesignHelpers.ReadRegistryKeyPath()))
+				return registryKey != null && Convert.ToInt32(registryKey.GetValue(key, 0)) != 0;
+		}
+
+		public static void Show(string key)
+		{
+			using (DownloadDialog dialog = new DownloadDialog())
+			{
+				dialog.ShowDialog();
+				if (dialog.cbDontShow.Checked)
+					using (RegistryKey registryKey = Registry.CurrentUser.CreateSubKey(DesignHelpers.ReadRegistryKeyPath()))
+						registryKey.SetValue(key, 1);
+			}
+		}
+	}
+
+	/// <summary>
+	/// The IDE release the designer runs in; b is the state with no database tools, outside a
+	/// known IDE.
+	/// </summary>
+	internal enum ToolsState
+	{
+		Unknown,
+		VS2002,
+		VS2003,
+		VS2005,
+		VS2008,
+		b = Unknown
+	}
+}

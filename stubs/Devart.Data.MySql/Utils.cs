@@ -1,0 +1,25 @@
+// Stand-in for the MySQL data provider runtime's helper functions the design-time code calls.
+using System;
+
+namespace Devart.Common
+{
+  public static class Utils
+  {
+    public static bool DesignMode { get; set; }
+
+    public static bool IsNull(object value)
+    {
+      return value == null || value is DBNull;
+    }
+
+    public static bool IsEmpty(string value)
+    {
+      return string.IsNullOrEmpty(value);
+    }
+
+    public static bool Compare(string first, string second)
+    {
+      return string.Equals(first, second, StringComparison.OrdinalIgnoreCase);
+    }
+  }
+}
