@@ -1,6 +1,7 @@
 // Stand-in for the MySQL data provider runtime's data set: a DataSet with a Name and an Owner,
 // whose Tables hands out the data-bound tables.
 using System.Collections;
+using System.ComponentModel;
 using System.Data;
 
 namespace Devart.Common
@@ -22,6 +23,8 @@ namespace Devart.Common
       }
     }
 
+    [DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
+    [Editor("Devart.Common.Design.DbDataSetTablesEditor, Devart.Data.MySql.Design", typeof(System.Drawing.Design.UITypeEditor))]
     public new DbDataTableCollection Tables
     {
       get { return tables ?? (tables = new DbDataTableCollection(base.Tables)); }

@@ -2,6 +2,7 @@
 // SelectCommand on the table's Connection; with CachedUpdates off every row added, changed or
 // deleted is written at once through Insert/Update/DeleteCommand, and a failed write undoes it.
 using System;
+using System.ComponentModel;
 using System.Data;
 using System.Data.Common;
 
@@ -27,6 +28,8 @@ namespace Devart.Common
 
     public bool CachedUpdates { get; set; } = true;
 
+    [Editor("Devart.Common.Design.DbDataTableMappingEditor, Devart.Data.MySql.Design", typeof(System.Drawing.Design.UITypeEditor))]
+    [DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
     public DataTableMapping TableMapping { get { return tableMapping; } }
 
     public object Owner
@@ -51,7 +54,9 @@ namespace Devart.Common
       {
         if (value == active)
           return;
-        if (value)
+        if (value && initializing)
+          activeAtEndInit = true;
+        else if (value)
           Open();
         else
           Close();
@@ -61,14 +66,11 @@ namespace Devart.Common
     public void Open()
     {
       var adapter = new DbDataAdapter { SelectCommand = Prepare(SelectCommand) };
-      var mapping = (DataTableMapping)((ICloneable)TableMapping).Clone();
-      mapping.SourceTable = string.IsNullOrEmpty(mapping.SourceTable) ? "Table" : mapping.SourceTable;
-      mapping.DataSetTable = TableName;
-      adapter.TableMappings.Add(mapping);
+      adapter.TableMappings.Add(Mapping());
       filling = true;
       try
       {
-        adapter.Fill(this);
+        adapter.Fill(StartRecord, MaxRecords, this);
       }
       finally
       {
@@ -156,7 +158,7 @@ namespace Devart.Common
     private DbCommand Prepare(DbCommand command)
     {
       if (command != null)
-        command.Connection = Connection;
+        command.Connection = Connection ?? command.Connection ?? (DataSet is DbDataSet ? ((DbDataSet)DataSet).Connection : null);
       return command;
     }
   }

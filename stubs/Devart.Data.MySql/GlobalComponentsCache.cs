@@ -26,6 +26,7 @@ namespace Devart.Common
         components.RemoveAll(reference => !reference.IsAlive || reference.Target == component);
         components.Add(new WeakReference(component));
       }
+      OnComponentAdded(component);
     }
 
     public static object GetObjectByName(string key)

@@ -117,8 +117,14 @@ namespace Devart.Common.Design
 				IDataReader readerForSchema = null;
 				try
 				{
-					command.Connection.Open();
-					readerForSchema = command.ExecuteReader(CommandBehavior.SchemaOnly | CommandBehavior.KeyInfo);
+					// A connection opened here is closed with the reader.
+					CommandBehavior behavior = CommandBehavior.SchemaOnly | CommandBehavior.KeyInfo;
+					if (command.Connection.State == ConnectionState.Closed)
+					{
+						command.Connection.Open();
+						behavior |= CommandBehavior.CloseConnection;
+					}
+					readerForSchema = command.ExecuteReader(behavior);
 					schema = readerForSchema.GetSchemaTable();
 				}
 				catch (Exception e)

@@ -132,7 +132,7 @@ namespace Devart.Common.Design {
           tableSerializer.AfterDeserialize(ref table, innerStatements);
         }
       }
-      if (fillableTableNames != null && value != null) {
+      if (fillableTableNames != null && dataSet != null) {
         // EnforceConstraints is forced on while tables open, and the outer finally restores the
         // saved value whatever happens.
         bool constraint = dataSet.EnforceConstraints;

@@ -566,7 +566,7 @@ namespace Devart.Common.Design
 				}
 			}
 
-			[Editor("Devart.Common.Design.DbConnectionActionListEditor, Devart.Data.Design", typeof(UITypeEditor))]
+			[Editor("Devart.Common.Design.DbConnectionActionListEditor, Devart.Data.MySql.Design", typeof(UITypeEditor))]
 			public IDbConnection Connection
 			{
 				get

@@ -30,7 +30,7 @@ namespace Devart.Common.Design
 		/// <summary>
 		/// Gets or sets the connection used by the data source.
 		/// </summary>
-		[EditorAttribute("Devart.Common.Design.DbSqlDataSourceConnectionActionListEditor, Devart.Data.Design", "System.Drawing.Design.UITypeEditor, System.Drawing")]
+		[EditorAttribute("Devart.Common.Design.DbSqlDataSourceConnectionActionListEditor, Devart.Data.MySql.Design", "System.Drawing.Design.UITypeEditor, System.Drawing")]
 		public DbConnection Connection
 		{
 			get

@@ -441,7 +441,7 @@ namespace Devart.Common.Design
 
     public static Bitmap LoadDesignBitmap(string name)
     {
-      Assembly assembly = Assembly.Load("Devart.Data.Design");
+      Assembly assembly = Assembly.Load("Devart.Data.MySql.Design");
       string assenblyName = assembly.FullName.Substring(0, assembly.FullName.IndexOf(","));
       Stream stream = assembly.GetManifestResourceStream(assenblyName + "." + name);
       if (stream != null)
