@@ -19,7 +19,8 @@ static class Program
   static void Main(string[] args)
   {
     dte = new StandInDte(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Sample", "Sample.sln"));
-    var jobs = new[] { Tuple.Create("problems", "Problems and license wizard", (Action)ShowProblems) };
+    var jobs = new[] { Tuple.Create("problems", "Problems and license wizard", (Action)ShowProblems),
+      Tuple.Create("surface", "Design surface", (Action)ShowSurface) };
     var job = jobs.FirstOrDefault(item => args.Length > 0 && item.Item1 == args[0]);
     if (job != null)
     {
@@ -36,7 +37,7 @@ static class Program
     Application.Run(form);
   }
 
-  static void Run(Action job)
+  internal static void Run(Action job)
   {
     try
     {
@@ -72,6 +73,40 @@ static class Program
     grid.Data = FindProblems();
     form.Controls.Add(grid);
     grid.AdjustForScrollBar(grid.VerticalScroll.Visible);
+  }
+
+  // A form designed in the sample application: a connection to the sample database, a data set
+  // on it and a script that fills the database; the tables are added through the data set.
+  static void ShowSurface()
+  {
+    var connection = new MySqlConnection(Server);
+    connection.Open();
+    var command = connection.CreateCommand();
+    command.CommandText = "CREATE DATABASE IF NOT EXISTS design2_demo";
+    command.ExecuteNonQuery();
+    connection.Close();
+    var form = new SurfaceForm(Ide(), SurfaceLoader.EmptyForm());
+    var designed = (MySqlConnection)form.Host.CreateComponent(typeof(MySqlConnection));
+    designed.ConnectionString = Server + ";Database=design2_demo";
+    ((MySqlDataSet)form.Host.CreateComponent(typeof(MySqlDataSet))).Connection = designed;
+    var script = (MySqlScript)form.Host.CreateComponent(typeof(MySqlScript));
+    script.Connection = designed;
+    script.ScriptText = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Sample", "design2_demo.sql"));
+    if (Application.MessageLoop)
+      form.Show();
+    else
+      Application.Run(form);
+  }
+
+  internal const string Server = "Host=localhost;User Id=backend;Password=backend";
+
+  // The IDE's services for a designer of the sample application's form.
+  internal static IServiceProvider Ide()
+  {
+    var services = new System.ComponentModel.Design.ServiceContainer();
+    services.AddService(typeof(EnvDTE._DTE), dte);
+    services.AddService(typeof(EnvDTE.Project), dte.Solution.Item("App"));
+    return services;
   }
 
   static DataTable FindProblems()

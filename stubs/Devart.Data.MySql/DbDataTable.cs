@@ -29,7 +29,6 @@ namespace Devart.Common
     public bool CachedUpdates { get; set; } = true;
 
     [Editor("Devart.Common.Design.DbDataTableMappingEditor, Devart.Data.MySql.Design", typeof(System.Drawing.Design.UITypeEditor))]
-    [DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
     public DataTableMapping TableMapping { get { return tableMapping; } }
 
     public object Owner

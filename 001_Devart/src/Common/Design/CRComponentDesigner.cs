@@ -103,5 +103,14 @@ namespace Devart.Common.Design
 		{
 			this.designer = designer;
 		}
+
+		/// <summary>
+		/// The services of the component's site, as the framework's list answers them; Mono's
+		/// answers none.
+		/// </summary>
+		public new object GetService(Type serviceType)
+		{
+			return Component.Site == null ? null : Component.Site.GetService(serviceType);
+		}
 	}
 }

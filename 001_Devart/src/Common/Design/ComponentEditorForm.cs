@@ -6,9 +6,9 @@ using System.Windows.Forms;
 namespace Devart.Common.Design
 {
 	/// <summary>
-	/// Base of the design-time editor dialogs. The OK and Cancel buttons are created hidden; the
-	/// derived form places and shows them. Init and InitializeForm run before the form is first
-	/// shown, and OK closes the form only when AcceptChanges returns true.
+	/// Base of the design-time editor dialogs, with OK and Cancel buttons at the bottom right that
+	/// the derived form may move. Init and InitializeForm run before the form is first shown, and
+	/// OK closes the form only when AcceptChanges returns true.
 	/// </summary>
 	public class ComponentEditorForm : Form
 	{
@@ -21,12 +21,10 @@ namespace Devart.Common.Design
 			btOK = new Button();
 			btOK.Name = "btOK";
 			btOK.Text = "OK";
-			btOK.Visible = false;
 			btOK.Click += new EventHandler(btOK_Click);
 			btCancel = new Button();
 			btCancel.Name = "btCancel";
 			btCancel.Text = "Cancel";
-			btCancel.Visible = false;
 			btCancel.DialogResult = DialogResult.Cancel;
 			ClientSize = new Size(496, 305);
 			btOK.SetBounds(328, 272, 75, 23);

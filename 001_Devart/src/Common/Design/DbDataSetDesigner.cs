@@ -29,7 +29,7 @@ namespace Devart.Common.Design
 			DataTable schema;
 			try
 			{
-				schema = dataSet.Connection.GetSchema("Tables");
+				schema = dataSet.Connection.GetSchema("Tables", new string[] { null, dataSet.Connection.Database });
 			}
 			catch (Exception ex)
 			{
@@ -83,7 +83,8 @@ namespace Devart.Common.Design
 				foreach (DataRow row in schema.Rows)
 					lbTables.Items.Add(row["Name"]);
 				Controls.Add(lbTables);
-				btOK.Visible = btCancel.Visible = true;
+				btOK.Location = new System.Drawing.Point(136, 272);
+				btCancel.Location = new System.Drawing.Point(216, 272);
 			}
 
 			public string[] TableNames

@@ -46,7 +46,6 @@ namespace Devart.Common.Design
 			}
 			Controls.Add(tabs);
 			AcceptButton = null;
-			btOK.Visible = btCancel.Visible = true;
 		}
 
 		private DbCommand Command(int index)
