@@ -9,12 +9,6 @@ using System.Data.Common;
 
 namespace Devart.Common
 {
-  public static partial class Utils
-  {
-    // Set by the designers: the components run inside a design environment.
-    public static bool DesignMode { get; set; }
-  }
-
   public class DbConnectionStringBuilder : System.Data.Common.DbConnectionStringBuilder
   {
     protected string GetString(string keyword)

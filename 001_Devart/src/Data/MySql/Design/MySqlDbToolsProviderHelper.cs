@@ -10,5 +10,10 @@ namespace Devart.Data.MySql.Design
 		{
 			get { return "{01efbc1c-afc6-4D22-8845-40916919f6c4}"; }
 		}
+
+		public override string DbToolsDontShowKey
+		{
+			get { return "MySqlDbToolsDontShow"; }
+		}
 	}
 }
