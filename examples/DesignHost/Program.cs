@@ -28,7 +28,11 @@ static class Program
       Tuple.Create("adapter", "Data adapter designer", (Action)ShowAdapterDesigner),
       Tuple.Create("connection", "Connection editor", (Action)ShowConnectionEditor),
       Tuple.Create("generator", "Typed DataSet generator", (Action)RunGenerator),
-      Tuple.Create("surface", "Design surface", (Action)ShowSurface) };
+      Tuple.Create("surface", "Design surface", (Action)ShowSurface),
+      Tuple.Create("webcommand", "Data source command editor", (Action)WebDataSource.ShowCommandEditor),
+      Tuple.Create("webconfigure", "Configure data source", (Action)WebDataSource.ShowConfigure),
+      Tuple.Create("webpreview", "Preview data source", (Action)WebDataSource.ShowPreview),
+      Tuple.Create("webproperties", "Data source properties", (Action)WebDataSource.ShowProperties) };
     var job = jobs.FirstOrDefault(item => args.Length > 0 && item.Item1 == args[0]);
     if (job != null)
     {
@@ -68,7 +72,7 @@ static class Program
 
   const string SampleDatabase = "Host=localhost;Port=3306;User Id=backend;Password=backend;Database=design_sample";
 
-  static void ShowDialog(Form form)
+  internal static void ShowDialog(Form form)
   {
     if (Application.MessageLoop)
       form.ShowDialog();
@@ -135,7 +139,7 @@ static class Program
   }
 
   // A design surface for a form of the App project, as Visual Studio opens one.
-  static IDesignerHost NewHost()
+  internal static IDesignerHost NewHost()
   {
     var surface = new DesignSurface();
     ((IServiceContainer)surface.GetService(typeof(IServiceContainer))).AddService(typeof(EnvDTE.ProjectItem),
@@ -144,14 +148,18 @@ static class Program
     return (IDesignerHost)surface.GetService(typeof(IDesignerHost));
   }
 
-  // The connection editor for a new connection; its "..." button opens the certificate dialog.
-  // The result is shown and opened.
+  // The connection editor for a new connection, with the connections the helper service knows;
+  // its "..." button opens the certificate dialog. The result is shown and opened.
   static void ShowConnectionEditor()
   {
     var connection = new DesignConnection("Host=localhost;User Id=backend", null, null, SourceType.InlineConnection, null, null);
-    using (var editor = new MySqlConnectionEditor(NewHost()) { DesignConnection = connection })
+    var host = NewHost();
+    using (var editor = new MySqlConnectionEditor(host) { DesignConnection = connection })
+    {
+      editor.SetConnectionHelper(new MySqlConnectionHelperService(host, IdeFactory.CreateProject(host)));
       if (editor.ShowDialog() != DialogResult.OK)
         return;
+    }
     using (var opened = new MySqlConnection(connection.ConnectionString))
     {
       opened.Open();

@@ -1,9 +1,11 @@
 // Stand-in for the MySQL data provider runtime: what the design-time part (001) asks of it (the
-// product name, the adapter's designer, the command builder and the connection string builder).
+// product name, the adapter's designer, the command builder with its parameter derivation and the
+// connection string builder).
 using System;
 using System.ComponentModel;
 using System.Data;
 using System.Data.Common;
+using System.Text.RegularExpressions;
 
 [assembly: System.Reflection.AssemblyProduct("MySQL Data Provider")]
 
@@ -53,6 +55,72 @@ namespace Devart.Data.MySql
     public new MySqlCommand GetUpdateCommand() { return (MySqlCommand)base.GetUpdateCommand(); }
 
     public new MySqlCommand GetDeleteCommand() { return (MySqlCommand)base.GetDeleteCommand(); }
+
+    // A text command gets a parameter per ":name" outside quotes and comments; a stored routine
+    // ("name" or "database.name") gets its parameters as the server lists them, a function's
+    // result first.
+    public static void DeriveParameters(MySqlCommand command)
+    {
+      command.Parameters.Clear();
+      if (command.CommandType == CommandType.Text)
+      {
+        foreach (Match match in Regex.Matches(command.CommandText ?? "", @"'(?:\\.|[^'\\])*'|""(?:\\.|[^""\\])*""|`[^`]*`|#.*|--\s.*|/\*[\s\S]*?\*/|(?<!:):([A-Za-z_]\w*)"))
+          if (match.Groups[1].Success && command.Parameters.IndexOf(match.Groups[1].Value) < 0)
+            command.Parameters.Add(new MySqlParameter(match.Groups[1].Value, null));
+        return;
+      }
+      string[] name = command.CommandText.Split('.');
+      var query = new MySqlCommand("SELECT parameter_name, parameter_mode, data_type FROM information_schema.parameters " +
+        "WHERE specific_schema = COALESCE(:schema, DATABASE()) AND specific_name = :name ORDER BY ordinal_position", command.Connection);
+      query.Parameters.Add(new MySqlParameter("schema", name.Length > 1 ? name[0].Trim('`') : null));
+      query.Parameters.Add(new MySqlParameter("name", name[name.Length - 1].Trim('`')));
+      bool opened = command.Connection.State == ConnectionState.Closed;
+      if (opened)
+        command.Connection.Open();
+      try
+      {
+        using (var reader = query.ExecuteReader())
+          while (reader.Read())
+            command.Parameters.Add(new MySqlParameter(reader.IsDBNull(0) ? "RETURN_VALUE" : reader.GetString(0), null)
+            {
+              Direction = reader.IsDBNull(1) ? ParameterDirection.ReturnValue : reader.GetString(1) == "OUT" ? ParameterDirection.Output
+                : reader.GetString(1) == "INOUT" ? ParameterDirection.InputOutput : ParameterDirection.Input,
+              DbType = ToDbType(reader.GetString(2))
+            });
+      }
+      finally
+      {
+        if (opened)
+          command.Connection.Close();
+      }
+    }
+
+    private static DbType ToDbType(string dataType)
+    {
+      switch (dataType.ToLowerInvariant())
+      {
+        case "tinyint": return DbType.SByte;
+        case "smallint": return DbType.Int16;
+        case "mediumint":
+        case "int": return DbType.Int32;
+        case "bigint": return DbType.Int64;
+        case "decimal": return DbType.Decimal;
+        case "float": return DbType.Single;
+        case "double": return DbType.Double;
+        case "date": return DbType.Date;
+        case "time": return DbType.Time;
+        case "datetime":
+        case "timestamp": return DbType.DateTime;
+        case "bit": return DbType.Boolean;
+        case "binary":
+        case "varbinary":
+        case "tinyblob":
+        case "blob":
+        case "mediumblob":
+        case "longblob": return DbType.Binary;
+        default: return DbType.String;
+      }
+    }
 
     protected override void ApplyParameterInfo(DbParameter parameter, DataRow row, StatementType statementType, bool whereClause)
     {

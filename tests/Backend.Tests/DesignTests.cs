@@ -56,7 +56,7 @@ namespace Backend.Tests
     }
 
     // Runs a modal dialog and acts on it, as a user would, once it is open.
-    private static void WithDialog<T>(Action<T> act, Action show) where T : Form
+    internal static void WithDialog<T>(Action<T> act, Action show) where T : Form
     {
       Exception failure = null;
       using (var timer = new Timer { Interval = 200 })
