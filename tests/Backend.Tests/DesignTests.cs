@@ -59,11 +59,12 @@ namespace Backend.Tests
     internal static void WithDialog<T>(Action<T> act, Action show) where T : Form
     {
       Exception failure = null;
+      var before = Application.OpenForms.Cast<Form>().ToList();
       using (var timer = new Timer { Interval = 200 })
       {
         timer.Tick += (sender, e) =>
         {
-          var form = Application.OpenForms.OfType<T>().FirstOrDefault();
+          var form = Application.OpenForms.OfType<T>().FirstOrDefault(open => !before.Contains(open));
           if (form == null)
             return;
           timer.Stop();
