@@ -3,10 +3,8 @@ using System;
 
 namespace Devart.Common
 {
-  public static class Utils
+  public static partial class Utils
   {
-    public static bool DesignMode { get; set; }
-
     public static bool IsNull(object value)
     {
       return value == null || value is DBNull;

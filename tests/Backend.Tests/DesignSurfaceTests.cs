@@ -15,6 +15,9 @@ using Devart.Data.MySql.Design;
 using Hosts.Ide;
 using Xunit;
 
+// Mono's Windows Forms hangs at exit when test classes show forms on several threads at once.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Backend.Tests
 {
   // The design surface of the DesignHost example with a connection to design2_tests and a data set
@@ -54,7 +57,7 @@ namespace Backend.Tests
       var timer = new Timer { Interval = 50 };
       timer.Tick += (sender, e) =>
       {
-        var found = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && match(f));
+        var found = Application.OpenForms.Cast<Form>().FirstOrDefault(f => !f.InvokeRequired && f.Visible && match(f));
         if (found == null)
           return;
         timer.Stop();
