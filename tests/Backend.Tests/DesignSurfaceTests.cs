@@ -258,6 +258,27 @@ namespace Backend.Tests
       }
     }
 
+    // A connection of another designer is written by its key, found when read back while that
+    // designer is open, and otherwise waited for through a link.
+    [Fact]
+    public void ReferenceToAnotherDesignersConnectionIsWrittenByKey()
+    {
+      var table = AddTable("dept");
+      var other = new MySqlConnection(connection.ConnectionString) { Name = "connection", Owner = new Form { Name = "OtherForm" } };
+      table.Connection = other;
+      form.Loader.Save();
+      Assert.Contains("this.dept.Connection = ((Devart.Data.MySql.MySqlConnection)(Devart.Common.GlobalComponentsCache.GetObjectByName(\"OtherForm.connection\")));", form.Loader.Code);
+      using (var loaded = Open(form.Loader.Written))
+        Assert.Same(other, ((MySqlDataSet)loaded.Host.Container.Components["mySqlDataSet1"]).Tables["dept"].Connection);
+      other.Name = "closed";
+      using (var loaded = Open(form.Loader.Written))
+      {
+        var dept = ((MySqlDataSet)loaded.Host.Container.Components["mySqlDataSet1"]).Tables["dept"];
+        Assert.Null(dept.Connection);
+        Assert.Equal("OtherForm.connection", ComponentReferences.SingletonInstance.GetLink(dept, typeof(MySqlDataTable).GetProperty("Connection", BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly)).ParentKey);
+      }
+    }
+
     [Fact]
     public void ScriptEditorRunsTheEditedTextAndWritesItBack()
     {
