@@ -54,7 +54,7 @@ namespace Backend.Tests
       var timer = new Timer { Interval = 50 };
       timer.Tick += (sender, e) =>
       {
-        var found = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && match(f));
+        var found = Application.OpenForms.Cast<Form>().FirstOrDefault(f => !f.InvokeRequired && f.Visible && match(f));
         if (found == null)
           return;
         timer.Stop();
@@ -252,6 +252,27 @@ namespace Backend.Tests
         Assert.True(dept.Active);
         Assert.Equal(2, dept.Rows.Count);
         Assert.Equal("mySqlDataSet1", readBack.Name);
+      }
+    }
+
+    // A connection of another designer is written by its key, found when read back while that
+    // designer is open, and otherwise waited for through a link.
+    [Fact]
+    public void ReferenceToAnotherDesignersConnectionIsWrittenByKey()
+    {
+      var table = AddTable("dept");
+      var other = new MySqlConnection(connection.ConnectionString) { Name = "connection", Owner = new Form { Name = "OtherForm" } };
+      table.Connection = other;
+      form.Loader.Save();
+      Assert.Contains("this.dept.Connection = ((Devart.Data.MySql.MySqlConnection)(Devart.Common.GlobalComponentsCache.GetObjectByName(\"OtherForm.connection\")));", form.Loader.Code);
+      using (var loaded = Open(form.Loader.Written))
+        Assert.Same(other, ((MySqlDataSet)loaded.Host.Container.Components["mySqlDataSet1"]).Tables["dept"].Connection);
+      other.Name = "closed";
+      using (var loaded = Open(form.Loader.Written))
+      {
+        var dept = ((MySqlDataSet)loaded.Host.Container.Components["mySqlDataSet1"]).Tables["dept"];
+        Assert.Null(dept.Connection);
+        Assert.Equal("OtherForm.connection", ComponentReferences.SingletonInstance.GetLink(dept, typeof(MySqlDataTable).GetProperty("Connection", BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly)).ParentKey);
       }
     }
 

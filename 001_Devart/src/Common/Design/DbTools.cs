@@ -39,29 +39,6 @@ namespace Devart.Common.Design
 	}
 
 	/// <summary>
-	/// What a provider tells the database tools: its tools' GUID and the registry value of its
-	/// "do not show again" box.
-	/// </summary>
-	public abstract class DbToolsProviderHelper
-	{
-		public abstract string DbToolsProviderGuid { get; }
-
-		public abstract string DbToolsDontShowKey { get; }
-
-		/// <summary>
-		/// The routine a stored procedure command calls: "CALL db.proc(1, 2)" gives "db.proc".
-		/// </summary>
-		internal virtual string a(string commandText)
-		{
-			string text = commandText.Trim();
-			if (text.StartsWith("CALL ", StringComparison.OrdinalIgnoreCase))
-				text = text.Substring(5).Trim();
-			int end = text.IndexOfAny(new char[] { '(', ' ', ';' });
-			return end < 0 ? text : text.Substring(0, end);
-		}
-	}
-
-	/// <summary>
 	/// Tells that the database tools are not installed. Its box, kept per key in the user's
 	/// registry, stops the tools' items from being offered again.
 	/// </summary>

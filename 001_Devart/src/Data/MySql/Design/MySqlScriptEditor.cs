@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.ComponentModel.Design;
 using System.Windows.Forms;
 using Devart.Common;
@@ -21,7 +22,8 @@ namespace Devart.Data.MySql.Design
 
 		protected override ConnectionHelperService CreateConnectionHelper()
 		{
-			return null;
+			ISite site = ((IComponent)Component).Site;
+			return new MySqlConnectionHelperService(site, IdeFactory.CreateProject(site == null ? null : (IDesignerHost)site.GetService(typeof(IDesignerHost))));
 		}
 	}
 
