@@ -64,9 +64,13 @@ namespace Devart.Data.MySql
       command.Parameters.Clear();
       if (command.CommandType == CommandType.Text)
       {
-        foreach (Match match in Regex.Matches(command.CommandText ?? "", @"'(?:\\.|[^'\\])*'|""(?:\\.|[^""\\])*""|`[^`]*`|#.*|--\s.*|/\*[\s\S]*?\*/|(?<!:):([A-Za-z_]\w*)"))
-          if (match.Groups[1].Success && command.Parameters.IndexOf(match.Groups[1].Value) < 0)
-            command.Parameters.Add(new MySqlParameter(match.Groups[1].Value, null));
+        string text = command.CommandText ?? "";
+        foreach (int i in MySqlCommand.Placeholders(text))
+        {
+          string parameterName = new Regex(@"\G\w+").Match(text, i + 1).Value;
+          if (command.Parameters.IndexOf(parameterName) < 0)
+            command.Parameters.Add(new MySqlParameter(parameterName, null));
+        }
         return;
       }
       string[] name = command.CommandText.Split('.');

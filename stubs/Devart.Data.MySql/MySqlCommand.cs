@@ -1,6 +1,7 @@
 // Stand-in for the MySQL data provider runtime's command: ":name" placeholders bind the
 // parameters named "name"; the statements run through MySqlConnector.
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
 using System.Text;
@@ -103,39 +104,56 @@ namespace Devart.Data.MySql
     {
       if (string.IsNullOrEmpty(text))
         return text;
-      var result = new StringBuilder(text.Length);
+      char[] result = text.ToCharArray();
+      foreach (int i in Placeholders(text))
+        result[i] = '@';
+      return new string(result);
+    }
+
+    // The positions of the ':' of the ":name" placeholders outside quotes and comments.
+    internal static List<int> Placeholders(string text)
+    {
+      var positions = new List<int>();
       int i = 0;
       while (i < text.Length)
       {
-        char c = text[i];
-        char next = i + 1 < text.Length ? text[i + 1] : '\0';
-        int end = i + 1;
-        if (c == '\'' || c == '"' || c == '`')
+        int end = SkipQuotedOrComment(text, i);
+        if (end >= 0)
         {
-          while (end < text.Length && text[end] != c)
-            end += text[end] == '\\' && c != '`' ? 2 : 1;
-          end = Math.Min(end + 1, text.Length);
-        }
-        else if (c == '#' || (c == '-' && next == '-' && (i + 2 == text.Length || char.IsWhiteSpace(text[i + 2]))))
-        {
-          end = text.IndexOf('\n', i);
-          end = end < 0 ? text.Length : end;
-        }
-        else if (c == '/' && next == '*')
-        {
-          end = text.IndexOf("*/", i + 2, StringComparison.Ordinal);
-          end = end < 0 ? text.Length : end + 2;
-        }
-        else if (c == ':' && (char.IsLetter(next) || next == '_') && (i == 0 || text[i - 1] != ':'))
-        {
-          result.Append('@');
-          i++;
+          i = end;
           continue;
         }
-        result.Append(text, i, end - i);
-        i = end;
+        char next = i + 1 < text.Length ? text[i + 1] : '\0';
+        if (text[i] == ':' && (char.IsLetter(next) || next == '_') && (i == 0 || text[i - 1] != ':'))
+          positions.Add(i);
+        i++;
       }
-      return result.ToString();
+      return positions;
+    }
+
+    // Where the quoted text or comment that starts at i ends, or -1 when none starts there.
+    internal static int SkipQuotedOrComment(string text, int i)
+    {
+      char c = text[i];
+      char next = i + 1 < text.Length ? text[i + 1] : '\0';
+      int end = i + 1;
+      if (c == '\'' || c == '"' || c == '`')
+      {
+        while (end < text.Length && text[end] != c)
+          end += text[end] == '\\' && c != '`' ? 2 : 1;
+        return Math.Min(end + 1, text.Length);
+      }
+      if (c == '#' || (c == '-' && next == '-' && (i + 2 == text.Length || char.IsWhiteSpace(text[i + 2]))))
+      {
+        end = text.IndexOf('\n', i);
+        return end < 0 ? text.Length : end;
+      }
+      if (c == '/' && next == '*')
+      {
+        end = text.IndexOf("*/", i + 2, StringComparison.Ordinal);
+        return end < 0 ? text.Length : end + 2;
+      }
+      return -1;
     }
   }
 }

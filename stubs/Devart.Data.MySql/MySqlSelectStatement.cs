@@ -188,25 +188,14 @@ namespace Devart.Data.MySql
       while (i < sql.Length)
       {
         char c = sql[i];
-        char next = i + 1 < sql.Length ? sql[i + 1] : '\0';
-        int end = i + 1;
-        if (c == '\'' || c == '"' || c == '`')
+        int end = MySqlCommand.SkipQuotedOrComment(sql, i);
+        if (end >= 0)
         {
-          while (end < sql.Length && sql[end] != c)
-            end += sql[end] == '\\' && c != '`' ? 2 : 1;
-          end = Math.Min(end + 1, sql.Length);
+          i = end;
+          continue;
         }
-        else if (c == '#' || (c == '-' && next == '-' && (i + 2 == sql.Length || char.IsWhiteSpace(sql[i + 2]))))
-        {
-          end = sql.IndexOf('\n', i);
-          end = end < 0 ? sql.Length : end;
-        }
-        else if (c == '/' && next == '*')
-        {
-          end = sql.IndexOf("*/", i + 2, StringComparison.Ordinal);
-          end = end < 0 ? sql.Length : end + 2;
-        }
-        else if (char.IsLetterOrDigit(c) || c == '_' || c == '$')
+        end = i + 1;
+        if (char.IsLetterOrDigit(c) || c == '_' || c == '$')
         {
           while (end < sql.Length && (char.IsLetterOrDigit(sql[end]) || sql[end] == '_' || sql[end] == '$'))
             end++;
