@@ -230,7 +230,7 @@ namespace Devart.Common.Design
 			public static DbToolsHelper TryCreateHelperFromIde(IIde ide, string providerGuid)
 			{
 				if (ide == null)
-					throw new ArgumentNullException("ide");
+					throw new ArgumentNullException("ideInstancer");
 				if (failedProviders.Contains(providerGuid))
 					return unavailable;
 				try
@@ -678,7 +678,7 @@ namespace Devart.Common.Design
 					if (component == null)
 						throw new ArgumentNullException("component");
 					if (helper == null)
-						throw new ArgumentNullException("helper");
+						throw new ArgumentNullException("designerHelper");
 					designComponent = component;
 					designerHelper = helper;
 					// The designer name is the root component's site name. It is null when the
