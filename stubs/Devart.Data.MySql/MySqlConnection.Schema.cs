@@ -19,7 +19,7 @@ namespace Devart.Data.MySql
         "ORDER BY 1, 2, 4", null, "TABLE_SCHEMA", "TABLE_NAME", "COLUMN_NAME" },
       ["Indexes"] = new[] { "SELECT TABLE_SCHEMA AS `Database`, TABLE_NAME AS `Table`, INDEX_NAME AS `Name` FROM information_schema.STATISTICS WHERE 1 = 1",
         "GROUP BY 1, 2, 3 ORDER BY 1, 2, 3", null, "TABLE_SCHEMA", "TABLE_NAME", null, "INDEX_NAME" },
-      ["IndexColumns"] = new[] { "SELECT TABLE_SCHEMA AS `Database`, TABLE_NAME AS `Table`, INDEX_NAME AS `Name`, COLUMN_NAME AS `Column`, SEQ_IN_INDEX AS `Position` FROM information_schema.STATISTICS WHERE 1 = 1",
+      ["IndexColumns"] = new[] { "SELECT TABLE_SCHEMA AS `Database`, TABLE_NAME AS `Table`, INDEX_NAME AS `Index`, COLUMN_NAME AS `Name`, SEQ_IN_INDEX AS `Position` FROM information_schema.STATISTICS WHERE 1 = 1",
         "ORDER BY 1, 2, 3, 5", null, "TABLE_SCHEMA", "TABLE_NAME", "COLUMN_NAME", "INDEX_NAME" },
       ["ForeignKeys"] = new[] { "SELECT k.CONSTRAINT_NAME AS `Name`, k.TABLE_SCHEMA AS `Database`, k.TABLE_NAME AS `Table`, k.REFERENCED_TABLE_NAME AS `ReferencedTable`, GROUP_CONCAT(k.REFERENCED_COLUMN_NAME ORDER BY k.ORDINAL_POSITION) AS `ReferencedKey` FROM information_schema.KEY_COLUMN_USAGE k WHERE k.REFERENCED_TABLE_NAME IS NOT NULL",
         "GROUP BY 1, 2, 3, 4 ORDER BY 2, 3, 1", null, "k.TABLE_SCHEMA", "k.TABLE_NAME", "k.CONSTRAINT_NAME" },

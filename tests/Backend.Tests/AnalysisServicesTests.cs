@@ -12,7 +12,8 @@ namespace Backend.Tests
     {
       var connection = Database.Create("as_test",
         "CREATE TABLE customer (id INT PRIMARY KEY, email VARCHAR(80) NOT NULL, UNIQUE KEY uq_email (email));" +
-        "CREATE TABLE orders (id INT PRIMARY KEY, customer_id INT NOT NULL, CONSTRAINT fk_customer FOREIGN KEY (customer_id) REFERENCES customer (id));");
+        "CREATE TABLE orders (id INT PRIMARY KEY, customer_id INT NOT NULL, CONSTRAINT fk_customer FOREIGN KEY (customer_id) REFERENCES customer (id));" +
+        "CREATE TABLE item (order_id INT, line INT, PRIMARY KEY (order_id, line));");
       return new MySqlSchema { DbConnection = connection };
     }
 
@@ -26,7 +27,7 @@ namespace Backend.Tests
     {
       using (var schema = Open())
       {
-        Assert.Equal(new[] { "as_test|customer|TABLE", "as_test|orders|TABLE" },
+        Assert.Equal(new[] { "as_test|customer|TABLE", "as_test|item|TABLE", "as_test|orders|TABLE" },
           Rows(schema.GetSchema("Tables"), "SchemaName", "TableName", "TableType"));
         Assert.Equal(new[] { "as_test|orders" },
           Rows(schema.GetSchema("Tables", new[] { "as_test", "orders" }), "SchemaName", "TableName"));
@@ -48,8 +49,8 @@ namespace Backend.Tests
       {
         Assert.Equal(new[] { "customer|uq_email" },
           Rows(schema.GetSchema("UniqueKeys", new[] { "as_test", "uq_email", "customer" }), "TableName", "ColumnName"));
-        Assert.Equal(new[] { "PRIMARY|id" },
-          Rows(schema.GetSchema("UniqueKeyColumns", new[] { "as_test", "PRIMARY", "orders" }), "ColumnName", "Column"));
+        Assert.Equal(new[] { "PRIMARY|order_id", "PRIMARY|line" },
+          Rows(schema.GetSchema("UniqueKeyColumns", new[] { "as_test", "PRIMARY", "item" }), "Index", "ColumnName"));
       }
     }
 
