@@ -41,7 +41,6 @@ namespace Devart.Common.Web.Providers
     {
       if (config == null)
         throw new ArgumentNullException("config");
-      base.Initialize(name, config);
       connectionString = DbSiteMapProviderHelper.GetConnectionStringName(config);
       maxEventDetailsLength = MaxDetailsLength;
       string value = config["maxEventDetailsLength"];
@@ -52,6 +51,7 @@ namespace Devart.Common.Web.Providers
       config.Remove("commandTimeout");
       if (value != null)
         commandTimeout = ReadPositive(name, "commandTimeout", value);
+      base.Initialize(name, config);
       DbSiteMapProviderHelper.ValidateExtraAttributes(config);
     }
 
