@@ -36,7 +36,7 @@ static class Program
     var job = jobs.FirstOrDefault(item => args.Length > 0 && item.Item1 == args[0]);
     if (job != null)
     {
-      job.Item3();
+      Run(job.Item3);
       return;
     }
     var form = new Form { Text = "Design host", Width = 320, Height = 60 + 34 * jobs.Length };
