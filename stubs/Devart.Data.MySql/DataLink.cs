@@ -76,7 +76,7 @@ namespace Devart.Data
     protected override void OnPositionChanged(EventArgs e)
     {
       base.OnPositionChanged(e);
-      if (joinedSource == null || joinedSource != DataSource)
+      if (joinedSource == null || joinedSource != DataSource || !Shown)
         return;
       foreach (var link in Partners())
         if (link.Position != Position)
@@ -101,6 +101,17 @@ namespace Devart.Data
       }
     }
 
+    // A closed editor is hidden, not disposed: its links keep their bindings, but follow and
+    // lead no other link. Links without a control owner, such as a list's, always take part.
+    private bool Shown
+    {
+      get
+      {
+        var control = owner as Control;
+        return control == null || control.TopLevelControl != null && control.TopLevelControl.Visible;
+      }
+    }
+
     private List<DataLink> Partners()
     {
       var partners = new List<DataLink>();
@@ -108,7 +119,7 @@ namespace Devart.Data
         foreach (var reference in synchronizedLinks)
         {
           var link = reference.Target as DataLink;
-          if (link != null && link != this && link.joinedSource != null && link.joinedSource == DataSource && link.DataMember == DataMember)
+          if (link != null && link != this && link.joinedSource != null && link.joinedSource == DataSource && link.DataMember == DataMember && link.Shown)
             partners.Add(link);
         }
       return partners;

@@ -250,6 +250,22 @@ namespace Backend.Tests
       Assert.Equal(4, page.dataLink.Count);
     }
   
+    // Editors are closed, not disposed: their links must not act on the rows of later editors.
+    [Fact]
+    public void EditorsOfOtherPagesLeaveLaterEditorsAlone()
+    {
+      Connect();
+      Edit("btCancel");
+      Click(Page(0), "btCreate_Click");
+      Edit("btCancel");
+      Click(Page(1), "btCreate_Click");
+      var page = Page(0);
+      Edit("btOK", "contactIDTextBox", "9", "lastNameTextBox", "Young");
+      Click(page, "btCreate_Click");
+      Assert.Equal("Young", Scalar("SELECT LastName FROM personcontact WHERE ContactID = 9"));
+      Assert.True(form.Visible);
+    }
+
     [Fact]
     public void RejectedEditShowsTheServerMessageAndIsUndone()
     {
