@@ -17,7 +17,7 @@ using Devart.Data.MySql;
 using Devart.Data.MySql.Design;
 using Devart.Data.MySql.Web;
 
-static class WebDataSource
+public static class WebDataSource
 {
   const string Database = Program.Server + ";Database=design3_web";
 
@@ -73,16 +73,23 @@ static class WebDataSource
     var source = NewDataSource(new Container());
     var adapter = new MySqlDataAdapter { SelectCommand = SelectCommand(source) };
     new Container().Add(adapter, source.Site.Name);
+    if (Configure(adapter) != DialogResult.OK)
+      return;
+    MessageBox.Show(string.Join(Environment.NewLine, new DbCommand[] { adapter.SelectCommand, adapter.InsertCommand, adapter.UpdateCommand, adapter.DeleteCommand }.Select(Describe)), "Configure Data Source");
+  }
+
+  // The adapter editor as the data source's designer and smart tag set it up.
+  public static DialogResult Configure(MySqlDataAdapter adapter)
+  {
     using (var editor = new DataAdapterEditorForm())
     {
       editor.CommandBuilderFactory = item => new MySqlCommandBuilder((MySqlDataAdapter)item) { ConflictOption = ConflictOption.OverwriteChanges };
       editor.CommandFactory = () => new MySqlCommand();
+      editor.DeriveParameters = command => MySqlCommandBuilder.DeriveParameters((MySqlCommand)command);
       editor.InitializeForWebEnvironment();
       editor.Component = adapter;
-      if (editor.ShowDialog() != DialogResult.OK)
-        return;
+      return editor.ShowDialog();
     }
-    MessageBox.Show(string.Join(Environment.NewLine, new DbCommand[] { adapter.SelectCommand, adapter.InsertCommand, adapter.UpdateCommand, adapter.DeleteCommand }.Select(Describe)), "Configure Data Source");
   }
 
   // "Preview Data" on the data source's select command.

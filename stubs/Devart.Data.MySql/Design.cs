@@ -35,8 +35,9 @@ namespace Devart.Data.MySql
     }
   }
 
-  // Builds INSERT, UPDATE and DELETE for the adapter's single-table SELECT; parameters are
-  // written ":p1", ":p2", ... and named "p1", "p2", ...
+  // Builds INSERT, UPDATE and DELETE for the adapter's single-table SELECT. Asked for column names
+  // (GetInsertCommand(true), ...), a parameter is named after its column, old values Original_ and
+  // IsNull_ plus the column, and written ":name"; otherwise "p1", "p2", ... Each takes its column's type.
   public sealed class MySqlCommandBuilder : DbCommandBuilder
   {
     public MySqlCommandBuilder()
@@ -128,6 +129,7 @@ namespace Devart.Data.MySql
 
     protected override void ApplyParameterInfo(DbParameter parameter, DataRow row, StatementType statementType, bool whereClause)
     {
+      parameter.DbType = new MySqlConnector.MySqlParameter { MySqlDbType = (MySqlConnector.MySqlDbType)row["ProviderType"] }.DbType;
     }
 
     protected override string GetParameterName(int parameterOrdinal) { return "p" + parameterOrdinal; }

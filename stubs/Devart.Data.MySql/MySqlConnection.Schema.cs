@@ -46,6 +46,15 @@ namespace Devart.Data.MySql
           table.Rows.Add(query.Key, query.Value.Length - 2);
         return table;
       }
+      // What a command builder asked for parameters named after columns needs: ":name" markers.
+      if (collectionName == "DataSourceInformation")
+      {
+        table.Columns.Add("ParameterMarkerFormat", typeof(string));
+        table.Columns.Add("ParameterNamePattern", typeof(string));
+        table.Columns.Add("ParameterNameMaxLength", typeof(int));
+        table.Rows.Add(":{0}", @"^\w+$", 64);
+        return table;
+      }
       string[] parts;
       if (!SchemaQueries.TryGetValue(collectionName, out parts))
         throw new ArgumentException("The requested collection (" + collectionName + ") is not defined.");

@@ -83,6 +83,42 @@ namespace Backend.Tests
       Assert.Equal(new[] { "price Decimal 5", "high String " }, command.Parameters.Cast<MySqlParameter>().Select(parameter => parameter.ParameterName + " " + parameter.DbType + " " + parameter.Value));
     }
 
+    // The adapter editor in web mode, set up as the data source's designer sets it up. The smart
+    // tag copies each command with its parameters into the data source; a page fills them by field
+    // name, and the old values by Original_{0}.
+    [Fact]
+    public void GeneratedCommandsTakeAPagesFieldsAndAnEditedCommandTheParametersOfItsText()
+    {
+      var adapter = new MySqlDataAdapter { SelectCommand = new MySqlCommand("SELECT id, name, price FROM product WHERE price >= :price", new MySqlConnection(Connection)) };
+      adapter.SelectCommand.Parameters.Add(new MySqlParameter("price", "5"));
+      new Container().Add(adapter, "MySqlDataSource1");
+      DesignTests.WithDialog<DataAdapterEditorForm>(editor =>
+      {
+        editor.btGenerate.PerformClick();
+        editor.tbCommands[0].Text = "SELECT id, name, price FROM product WHERE supplier_id = :supplier";
+        editor.btOK.PerformClick();
+      }, () => WebDataSource.Configure(adapter));
+      Assert.Equal(new[] { "supplier" }, adapter.SelectCommand.Parameters.Cast<MySqlParameter>().Select(parameter => parameter.ParameterName));
+      var source = new MySqlDataSource { ConnectionString = Connection, SelectCommand = "SELECT 1", InsertCommand = adapter.InsertCommand.CommandText,
+        UpdateCommand = adapter.UpdateCommand.CommandText, DeleteCommand = adapter.DeleteCommand.CommandText };
+      foreach (var copy in new[] { Tuple.Create(adapter.InsertCommand, source.InsertParameters), Tuple.Create(adapter.UpdateCommand, source.UpdateParameters),
+        Tuple.Create(adapter.DeleteCommand, source.DeleteParameters) })
+        foreach (MySqlParameter parameter in copy.Item1.Parameters)
+          copy.Item2.Add(new System.Web.UI.WebControls.Parameter(parameter.ParameterName, parameter.DbType));
+      var view = ((System.Web.UI.IDataSource)source).GetView("");
+      view.Insert(new Dictionary<string, string> { { "name", "Mate" }, { "price", "6.10" } }, (rows, error) => error == null);
+      var id = new Dictionary<string, int> { { "id", 5 } };
+      view.Update(id, new Dictionary<string, string> { { "name", "Yerba" }, { "price", "6.30" } }, null, (rows, error) => error == null);
+      using (var connection = new MySqlConnection(Connection))
+      {
+        connection.Open();
+        var check = new MySqlCommand("SELECT CONCAT(name, ' ', price) FROM product WHERE id = 5", connection);
+        Assert.Equal("Yerba 6.30", check.ExecuteScalar());
+        view.Delete(id, null, (rows, error) => error == null);
+        Assert.Null(check.ExecuteScalar());
+      }
+    }
+
     [Fact]
     public void PreviewerReadsTheRowsForTheParameterValuesAndShowsAnError()
     {

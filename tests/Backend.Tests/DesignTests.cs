@@ -178,7 +178,7 @@ namespace Backend.Tests
         editor.btGenerate.PerformClick();
         editor.btOK.PerformClick();
       }, verb.Invoke);
-      Assert.EndsWith("WHERE ((`id` = :p3))", adapter.UpdateCommand.CommandText);
+      Assert.EndsWith("WHERE ((`id` = :Original_id))", adapter.UpdateCommand.CommandText);
       Assert.Equal("adapter1InsertCommand", adapter.InsertCommand.Site.Name);
       var table = new DataTable();
       adapter.Fill(table);

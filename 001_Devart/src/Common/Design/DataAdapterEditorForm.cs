@@ -90,6 +90,11 @@ namespace Devart.Common.Design
 		/// </summary>
 		public Func<IDbCommand> CommandFactory { get; set; }
 
+		/// <summary>
+		/// Gives a command the parameters its text names, as the provider reads them.
+		/// </summary>
+		public Action<DbCommand> DeriveParameters { get; set; }
+
 		public IComponent Component
 		{
 			set
@@ -149,9 +154,9 @@ namespace Devart.Common.Design
 				source.SelectCommand = NewCommand(tbCommands[0].Text);
 				DbCommandBuilder builder = (DbCommandBuilder)CommandBuilderFactory(source);
 				try {
-					generated[1] = builder.GetInsertCommand();
-					generated[2] = builder.GetUpdateCommand();
-					generated[3] = builder.GetDeleteCommand();
+					generated[1] = builder.GetInsertCommand(true);
+					generated[2] = builder.GetUpdateCommand(true);
+					generated[3] = builder.GetDeleteCommand(true);
 				} finally {
 					builder.DataAdapter = null;
 				}
@@ -164,7 +169,8 @@ namespace Devart.Common.Design
 
 		/// <summary>
 		/// A generated command is kept with its parameters while its text is unchanged; an edited
-		/// text goes to the existing command, or to a new one; an empty text removes the command.
+		/// text goes to the existing command, or to a new one, with the parameters the text names;
+		/// an empty text removes the command.
 		/// </summary>
 		void OnOKClick(object sender, EventArgs e)
 		{
@@ -178,9 +184,12 @@ namespace Devart.Common.Design
 					else if (existing != null)
 						value = existing;
 					else
-						value = NewCommand(text);
-					if (value.CommandText != text)
+						value = NewCommand("");
+					if (value.CommandText != text) {
 						TypeDescriptor.GetProperties(value)["CommandText"].SetValue(value, text);
+						if (value != generated[i] && DeriveParameters != null)
+							DeriveParameters(value);
+					}
 					if (cbConnection.Enabled && value.Connection != Connection)
 						value.Connection = Connection;
 				}

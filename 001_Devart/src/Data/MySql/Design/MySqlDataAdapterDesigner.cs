@@ -20,7 +20,7 @@ namespace Devart.Data.MySql.Design {
     }
 
     protected override Form CreateDataAdapterEditorForm() {
-      return new DataAdapterEditorForm();
+      return new DataAdapterEditorForm { DeriveParameters = command => MySqlCommandBuilder.DeriveParameters((MySqlCommand)command) };
     }
 
     protected override Object CreateCommandBuilder(object AdapterObject) {

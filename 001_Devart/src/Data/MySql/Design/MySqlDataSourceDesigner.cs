@@ -51,6 +51,7 @@ namespace Devart.Data.MySql.Design
 			DataAdapterEditorForm editor = new DataAdapterEditorForm();
 			editor.CommandBuilderFactory = adapter => new MySqlCommandBuilder((MySqlDataAdapter)adapter) { ConflictOption = ConflictOption.OverwriteChanges };
 			editor.CommandFactory = () => new MySqlCommand();
+			editor.DeriveParameters = command => MySqlCommandBuilder.DeriveParameters((MySqlCommand)command);
 			return editor;
 		}
 
