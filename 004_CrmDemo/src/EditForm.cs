@@ -26,6 +26,17 @@ namespace CrmDemo
       control.BringToFront();
     }
 
+    // Mono's combo box drops a value that its binding pushes before the box's own list is bound,
+    // so once the fields exist they read the row again.
+    protected override void OnLoad(System.EventArgs e)
+    {
+      base.OnLoad(e);
+      foreach (Control control in this.Controls)
+        foreach (Control field in control.Controls)
+          foreach (Binding binding in field.DataBindings)
+            binding.ReadValue();
+    }
+
     private void btOK_Click(object sender, System.EventArgs e)
     {
       this.ValidateChildren();

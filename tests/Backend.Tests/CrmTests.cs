@@ -211,6 +211,7 @@ namespace Backend.Tests
     [Theory]
     [InlineData(1, "primaryContactComboBox", 3)]
     [InlineData(2, "companyIDComboBox", 2)]
+    [InlineData(2, "contactIDComboBox", 3)]
     [InlineData(3, "categoryIDComboBox", 2)]
     public void EditorsShowTheLookUpOfTheSelectedRow(int item, string comboBox, int value)
     {
