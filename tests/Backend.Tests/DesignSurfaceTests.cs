@@ -149,6 +149,7 @@ namespace Backend.Tests
       table.UpdateCommand.Parameters.Add(new MySqlParameter { ParameterName = "name", SourceColumn = "name" });
       table.UpdateCommand.Parameters.Add(new MySqlParameter { ParameterName = "id", SourceColumn = "id" });
       string[] firstPage = null, secondPage = null;
+      Exception lastFailure = null;
       When(f => f is DataTableEditorForm, f =>
       {
         var preview = (DataTable)Find<DataGridView>(f, "dataGrid").DataSource;
@@ -157,12 +158,18 @@ namespace Backend.Tests
         secondPage = preview.Rows.Cast<DataRow>().Select(row => (string)row["name"]).ToArray();
         preview.Rows[0]["name"] = "Fox";
         Click(f, "btUpdate");
+        connection.Open();
+        new MySqlCommand("RENAME TABLE emp TO staff", connection).ExecuteNonQuery();
+        connection.Close();
+        Answer("OK");
+        lastFailure = Record.Exception(() => Click(f, "btLast"));
         Click(f, "btCancel");
       });
       Verb(table, "Preview Data...");
       Assert.Equal(new[] { "Ann", "Bob", "Cid", "Dee", "Eve" }, firstPage);
       Assert.Equal(new[] { "Fay", "Gus", "Hal", "Ivy", "Jon" }, secondPage);
-      var command = new MySqlCommand("SELECT name FROM emp WHERE id = 6", connection);
+      Assert.Null(lastFailure);
+      var command = new MySqlCommand("SELECT name FROM staff WHERE id = 6", connection);
       connection.Open();
       Assert.Equal("Fox", command.ExecuteScalar());
       connection.Close();
@@ -292,6 +299,8 @@ namespace Backend.Tests
       });
       Verb(script, "Edit Script...");
       Assert.Equal("CREATE TABLE note (id INT); INSERT INTO note VALUES (7)", script.ScriptText);
+      Assert.Equal(ConnectionState.Closed, connection.State);
+      connection.Open();
       Assert.Equal(7, new MySqlCommand("SELECT id FROM note", connection).ExecuteScalar());
       connection.Close();
     }

@@ -237,6 +237,7 @@ namespace Backend.Tests
     public void CertificateDialogGivesFileStorageOrAnEmbeddedProjectResource()
     {
       var dte = OpenSample();
+      string copy;
       using (var form = new CertificateLocationForm(NewHost(dte)))
       {
         form.SetFullLocation("storage://My.server");
@@ -250,10 +251,15 @@ namespace Backend.Tests
         form.Show();
         ((Button)form.Controls["btOk"]).PerformClick();
         Assert.Equal("resource://" + certificate, form.GetFullLocation());
+        ((Button)form.Controls["btOk"]).PerformClick();
+        copy = Path.Combine(Path.GetDirectoryName(dte.Solution.Item("App").FullName), "design_client1.pem");
+        Assert.Equal("resource://" + copy, form.GetFullLocation());
       }
       var app = dte.Solution.Item("App");
       Assert.True(File.Exists(Path.Combine(Path.GetDirectoryName(app.FullName), "design_client.pem")));
+      Assert.True(File.Exists(copy));
       Assert.Contains("<EmbeddedResource Include=\"design_client.pem\" />", File.ReadAllText(app.FullName));
+      Assert.Contains("<EmbeddedResource Include=\"design_client1.pem\" />", File.ReadAllText(app.FullName));
     }
 
     [Fact]

@@ -53,9 +53,10 @@ namespace Devart.Cryptography
 		public virtual byte[] TransformFinalBlock(byte[] inputBuffer, int inputOffset, int inputCount)
 		{
 			// The output has the same length as the input. No padding is added or removed, so
-			// subclasses that validate require whole blocks here too.
+			// subclasses that validate require whole blocks here too; no input gives no output.
 			byte[] result = new byte[inputCount];
-			TransformBlock(inputBuffer, inputOffset, inputCount, result, 0);
+			if (inputCount > 0)
+				TransformBlock(inputBuffer, inputOffset, inputCount, result, 0);
 			return result;
 		}
 

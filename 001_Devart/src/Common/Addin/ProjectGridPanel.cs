@@ -264,7 +264,9 @@ namespace Devart.Common.Addin
 			set
 			{
 				// Replacing the data rebuilds every control from scratch. Controls from the
-				// previous table are dropped along with rowControls.
+				// previous table are disposed and dropped along with rowControls.
+				for (int i = this.Controls.Count - 1; i >= 0; i--)
+					this.Controls[i].Dispose();
 				this.Controls.Clear();
 				rowControls = new ArrayList();
 				dataTable = value;
@@ -446,7 +448,9 @@ namespace Devart.Common.Addin
 				HeaderListView.Width = maxWidth;
 				RowsPanel.Height = y;
 				RowsPanel.Width = maxWidth;
-				this.Size += new Size(3, 3);
+				// The border's room is added once, with the border.
+				if (this.BorderStyle != BorderStyle.FixedSingle)
+					this.Size += new Size(3, 3);
 				this.BorderStyle = BorderStyle.FixedSingle;
 			}
 		}

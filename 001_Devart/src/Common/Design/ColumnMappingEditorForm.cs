@@ -268,10 +268,10 @@ namespace Devart.Common.Design
 
 					foreach (DataRow newRow in mappingTable.Rows)
 					{
-						if ((string)row[0] == (string)newRow[0])
+						if (row[0].ToString() == newRow[0].ToString())
 						{
 							foundSame = true;
-							foundDif = (string)row[1] != (string)newRow[1];
+							foundDif = row[1].ToString() != newRow[1].ToString();
 							break;
 						}
 					}

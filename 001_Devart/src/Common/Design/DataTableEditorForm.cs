@@ -78,20 +78,23 @@ namespace Devart.Common.Design {
       else
         return;
 
-      foreach (Constraint constr in table.Constraints) {
-        if (constr is ForeignKeyConstraint) {
-          ForeignKeyConstraint keyConstr = (ForeignKeyConstraint)constr;
-          if (keyConstr.Table == table &&
-            keyConstr.RelatedTable is DbDataTable && keyConstr.RelatedTable != table &&
-            list.IndexOf((DbDataTable)keyConstr.RelatedTable) == -1
-          )
-            GetDependentTables((DbDataTable)keyConstr.RelatedTable, list);
+      try {
+        foreach (Constraint constr in table.Constraints) {
+          if (constr is ForeignKeyConstraint) {
+            ForeignKeyConstraint keyConstr = (ForeignKeyConstraint)constr;
+            if (keyConstr.Table == table &&
+              keyConstr.RelatedTable is DbDataTable && keyConstr.RelatedTable != table &&
+              list.IndexOf((DbDataTable)keyConstr.RelatedTable) == -1
+            )
+              GetDependentTables((DbDataTable)keyConstr.RelatedTable, list);
+          }
         }
-      }
 
-      table.Active = true;
-      if (deleteList && table.DataSet != null)
-        table.DataSet.EnforceConstraints = constraint;
+        table.Active = true;
+      } finally {
+        if (deleteList && table.DataSet != null)
+          table.DataSet.EnforceConstraints = constraint;
+      }
     }
 
     protected override void Dispose(bool disposing) {
@@ -358,13 +361,17 @@ namespace Devart.Common.Design {
     }
 
     private void btLast_Click(object sender, System.EventArgs e) {
-      GetRecordCount();
+      try {
+        GetRecordCount();
+      } catch (Exception E) {
+        System.Windows.Forms.MessageBox.Show(E.Message, this.Text, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Stop);
+      }
       tbStartRecord.Text = table.StartRecord.ToString();
     }
 
     private void SetupControls() {
-      // MaxRecords of zero means no paging, so the navigation controls keep their current state.
-      if (table.MaxRecords != 0) {
+      // No table, or MaxRecords of zero (no paging), leaves the navigation controls as they are.
+      if (table != null && table.MaxRecords != 0) {
         tbStartRecord.Enabled = true;
         btFirst.Enabled = (table.StartRecord > 0);
         btPriorPage.Enabled = (table.StartRecord > 0);

@@ -589,7 +589,8 @@ namespace Devart.Common.Design
 			{
 				if (command.Connection == null)
 					throw new InvalidOperationException("Connection not specified.");
-				// The connection must be open before ExecuteReader can be called with SchemaOnly.
+				// The connection must be open before ExecuteReader can be called with SchemaOnly; the
+				// reader, or a failing command, closes it again.
 				command.Connection.Open();
 				if (command.CommandType != CommandType.StoredProcedure)
 				{
@@ -598,7 +599,7 @@ namespace Devart.Common.Design
 					IDataReader reader = null;
 					try 
 					{ 
-						reader = command.ExecuteReader(CommandBehavior.SchemaOnly); 
+						reader = command.ExecuteReader(CommandBehavior.SchemaOnly | CommandBehavior.CloseConnection); 
 					} 
 					catch (Exception ex)
 					{
@@ -640,6 +641,7 @@ namespace Devart.Common.Design
 				{
 					// Stored procedures skip the schema query. The name is taken from the command
 					// text through the provider helper.
+					command.Connection.Close();
 					String procedureName = designerHelper.a().a(command.CommandText);
 					((IDbToolsService)service).EditDatabaseObject(command.Connection.ConnectionString, "Function,Procedure", procedureName);
 				}

@@ -133,10 +133,10 @@ namespace Devart.Common.Design {
         }
       }
       if (fillableTableNames != null && dataSet != null) {
-        // EnforceConstraints is forced on while tables open, and the outer finally restores the
-        // saved value whatever happens.
+        // EnforceConstraints is off while tables open in any order, and the outer finally
+        // restores the saved value whatever happens.
         bool constraint = dataSet.EnforceConstraints;
-        dataSet.EnforceConstraints = true;
+        dataSet.EnforceConstraints = false;
         try {
 
           // Goes backwards for RemoveAt. It drops names that are not a DbDataTable property, so

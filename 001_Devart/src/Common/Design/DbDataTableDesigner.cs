@@ -283,12 +283,12 @@ namespace Devart.Common.Design
 
 		private void OnConfigure(object sender, EventArgs e)
 		{
-			Form form = CreateConfigForm((DbDataTable)Component, (IDesignerHost)GetService(typeof(IDesignerHost)));
-			if (form.ShowDialog() == DialogResult.OK)
-			{
-				ComponentChanged();
-				SetVisible();
-			}
+			using (Form form = CreateConfigForm((DbDataTable)Component, (IDesignerHost)GetService(typeof(IDesignerHost))))
+				if (form.ShowDialog() == DialogResult.OK)
+				{
+					ComponentChanged();
+					SetVisible();
+				}
 		}
 
 		private void OnPreviewData(object sender, EventArgs e)
@@ -302,12 +302,12 @@ namespace Devart.Common.Design
 			}
 			// The dialog edits a clone, so browsing or changing data there does not touch the
 			// designed component.
-			DbDataTable table = (DbDataTable)((DbDataTable)Component).Clone();
-			DataTableEditorForm form = new DataTableEditorForm(table, this);
-			if (form.ShowDialog() == DialogResult.OK)
-			{
-				ComponentChanged();
-			}
+			using (DbDataTable table = (DbDataTable)((DbDataTable)Component).Clone())
+			using (DataTableEditorForm form = new DataTableEditorForm(table, this))
+				if (form.ShowDialog() == DialogResult.OK)
+				{
+					ComponentChanged();
+				}
 		}
 
 		protected override void OnComponentRemoving(object sender, ComponentEventArgs e)

@@ -58,6 +58,7 @@ namespace Devart.Common.Design
 			textEditor.TabIndex = ScriptEditor.TabIndex;
 			textEditor.Leave += new EventHandler(txtSql_Leave);
 			textEditor.TextChanged += new EventHandler(ModifiedChanged);
+			ScriptEditor.Dispose();
 			ScriptEditor = textEditor;
 			// Shifts down one pixel and shrinks by one so the bottom edge stays where it was.
 			textEditor.Top = textEditor.Top + 1;
@@ -275,6 +276,7 @@ namespace Devart.Common.Design
 				}
 				finally
 				{
+					Script.Connection.Close();
 					Cursor.Current = Cursors.Default;
 				}
 			}

@@ -162,6 +162,9 @@ namespace Devart.Common.Design
 				// The schema is refreshed last, after all commands have been written back.
 				designer.RefreshSchema(true);
 			}
+			editor.Dispose();
+			container.Dispose();
+			conn1.Dispose();
 		}
 
 		/// <summary>
@@ -198,6 +201,8 @@ namespace Devart.Common.Design
 
 			DataPreviewer f = new DataPreviewer(adapter, "DataSource", this, true);
 			f.ShowDialog();
+			f.Dispose();
+			adapter.SelectCommand.Connection.Dispose();
 		}
 
 		private static DbCommand CreateCommand(DbConnection conn, string command, SqlDataSourceCommandType commandType,

@@ -115,6 +115,7 @@ namespace Devart.Common.Design
           DbSqlDataSourceDesigner.UpdateCaption(designConnection);
           DbSqlDataSourceDesigner.NotifyConnectionChanged(this._dataSource);
         }
+        form.Dispose();
       }
       else if (listItem is DesignConnection)
       {

@@ -237,9 +237,8 @@ namespace Devart.Common.Design
         rectangle.Y = (int)registryKey.GetValue(TOP_NAME, rectangle.Top);
         rectangle.Width = (int)registryKey.GetValue(WIDTH_NAME, rectangle.Width);
         rectangle.Height = (int)registryKey.GetValue(HEIGTH_NAME, rectangle.Height);
-        // The height used for the visibility test is Height minus Top, e.g. top 50 and height 300
-        // give 250.
-        Rectangle aux = new Rectangle(rectangle.Left, rectangle.Top, rectangle.Width, rectangle.Height - rectangle.Top);
+        // The whole rectangle is tested for visibility on the primary screen.
+        Rectangle aux = new Rectangle(rectangle.Left, rectangle.Top, rectangle.Width, rectangle.Height);
         aux.Intersect(Screen.PrimaryScreen.Bounds);
         if (aux.Width < 10 || aux.Height == 0)
           rectangle.Location = new Point(0, 0);

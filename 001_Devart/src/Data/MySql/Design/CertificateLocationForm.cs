@@ -314,6 +314,9 @@ namespace Devart.Data.MySql.Design {
 					// The path added is the possibly renamed copy, not the source.
 					IIdeProjectItem item = project.Items.AddFromFile(dest_filename);
 					item.BuildAction = BuildAction.EmbeddedResource;
+					// A renamed copy is the resource, so the location names it.
+					if (dest_filename != dest_path + filename + extention)
+						CertificatePath = dest_filename;
 				}
 			}
 			catch (Exception exception) {

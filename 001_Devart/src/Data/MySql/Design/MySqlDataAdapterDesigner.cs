@@ -36,8 +36,8 @@ namespace Devart.Data.MySql.Design {
     }
 
     protected override string GetDswHelperServiceName() {
-      // The type name is qualified with the name of the first file of this designer's assembly.
-      return "Devart.Data.MySql.Design.MySqlDswHelperService, " + this.GetType().Assembly.GetFiles()[0].Name;
+      // The type name is qualified with the name of this designer's assembly.
+      return "Devart.Data.MySql.Design.MySqlDswHelperService, " + this.GetType().Assembly.FullName;
     }
 
     public override void Initialize(IComponent component) {
