@@ -60,13 +60,13 @@ namespace Devart.Data.MySql.Entity
 
     /// <summary>
     /// Two arguments map to INSTR(haystack, needle), so the canonical argument order is swapped.
-    /// With three arguments the search runs on SUBSTRING(haystack, start) and the result is shifted
-    /// by the start position. Any other argument count leaves the unclosed text "INSTR(".
+    /// Three map to LOCATE(needle, haystack, start), which gives the position in the whole string
+    /// (0 if not found). Any other argument count leaves the unclosed text "INSTR(".
     /// </summary>
     FragmentSql HandleFunctionIndexOf(EntitySqlGenerator sqlgen, DbFunctionExpression e)
     {
       SqlBuilder result = new SqlBuilder();
-      result.Append("INSTR(");
+      result.Append(e.Arguments.Count == 3 ? "LOCATE(" : "INSTR(");
 
       if (e.Arguments.Count == 2)
       {
@@ -77,17 +77,13 @@ namespace Devart.Data.MySql.Entity
       }
       else if (e.Arguments.Count == 3)
       {
-        // For example, with start 3 and the needle found at position 2 of the substring, the
-        // emitted expression gives 2 - 3 - 1.
-        result.Append("SUBSTRING(");
+        // For example, LOCATE('o', 'carol', 3) gives 4, and 0 from start 5.
+        result.Append(e.Arguments[0].Accept(sqlgen));
+        result.Append(", ");
         result.Append(e.Arguments[1].Accept(sqlgen));
         result.Append(", ");
         result.Append(e.Arguments[2].Accept(sqlgen));
-        result.Append("), ");
-        result.Append(e.Arguments[0].Accept(sqlgen));
-        result.Append(")-");
-        result.Append(e.Arguments[2].Accept(sqlgen));
-        result.Append("-1");
+        result.Append(")");
       }
 
       return result;
