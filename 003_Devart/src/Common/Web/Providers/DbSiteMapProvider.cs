@@ -86,7 +86,11 @@ namespace Devart.Common.Web.Providers
               AddNode(rootNode);
             }
             else
+            {
+              dataReader.Close();
+              connection.Close();
               return null;
+            }
           }
 
           // This list works as a breadth-first queue. The loop below reads it by index while
