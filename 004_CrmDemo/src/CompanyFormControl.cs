@@ -109,7 +109,7 @@ namespace CrmDemo {
       this.companyNameLabel.TabIndex = 3;
       this.companyNameLabel.Text = "Name:";
       this.contactLink.Name = "contactLink";
-      this.contactLink.Synchronized = true;
+      this.contactLink.Synchronized = false;
       this.contactLink.DataSource = GlobalComponentsCache.GetObjectByName("MainForm.crmDemoDataSet.PersonContact");
       this.contactLink.Owner = this;
       this.primaryContactComboBox.DataBindings.Add(new Binding("SelectedValue", this.dataLink, "PrimaryContact", true));

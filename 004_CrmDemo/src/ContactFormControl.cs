@@ -392,7 +392,7 @@ namespace CrmDemo {
       // companyLink
       // 
       this.companyLink.Name = "companyLink";
-      this.companyLink.Synchronized = true;
+      this.companyLink.Synchronized = false;
       this.companyLink.DataSource = GlobalComponentsCache.GetObjectByName("MainForm.crmDemoDataSet.Company");
       this.companyLink.Owner = this;
       // 

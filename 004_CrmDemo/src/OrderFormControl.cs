@@ -76,7 +76,7 @@ namespace CrmDemo {
       this.orderDateLabel.TabIndex = 3;
       this.orderDateLabel.Text = "Order Date:";
       this.companyLink.Name = "companyLink";
-      this.companyLink.Synchronized = true;
+      this.companyLink.Synchronized = false;
       this.companyLink.DataSource = GlobalComponentsCache.GetObjectByName("MainForm.crmDemoDataSet.Company");
       this.companyLink.Owner = this;
       this.companyIDComboBox.DataBindings.Add(new Binding("SelectedValue", this.dataLink, "CompanyID", true));
@@ -95,7 +95,7 @@ namespace CrmDemo {
       this.companyIDLabel.TabIndex = 5;
       this.companyIDLabel.Text = "Company:";
       this.contactLink.Name = "contactLink";
-      this.contactLink.Synchronized = true;
+      this.contactLink.Synchronized = false;
       this.contactLink.DataSource = GlobalComponentsCache.GetObjectByName("MainForm.crmDemoDataSet.PersonContact");
       this.contactLink.Owner = this;
       this.contactIDComboBox.DataBindings.Add(new Binding("SelectedValue", this.dataLink, "ContactID", true));

@@ -267,6 +267,21 @@ namespace Backend.Tests
       Assert.True(form.Visible);
     }
 
+    // A look-up box picks from its table without moving the row that table's page points at.
+    [Theory]
+    [InlineData(0, 1)]
+    [InlineData(2, 1)]
+    [InlineData(2, 0)]
+    [InlineData(1, 0)]
+    public void LookUpsLeaveTheRowOfTheirTablesPage(int item, int lookedUp)
+    {
+      Connect();
+      Page(lookedUp).dataLink.Position = 2;
+      Edit("btCancel");
+      Click(Page(item), "btEdit_Click");
+      Assert.Equal(2, Page(lookedUp).dataLink.Position);
+    }
+
     [Fact]
     public void RejectedEditShowsTheServerMessageAndIsUndone()
     {
