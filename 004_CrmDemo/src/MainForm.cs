@@ -187,6 +187,10 @@ namespace CrmDemo
         {
           ShowError(ex.Message, "database");
         }
+        finally
+        {
+          crmDemoDataSet.EnforceConstraints = true;
+        }
       }
     }
 

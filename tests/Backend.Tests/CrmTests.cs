@@ -321,6 +321,15 @@ namespace Backend.Tests
       Assert.False(Field<WebBrowser>(form, "webBrowser").Visible);
     }
 
+    [Fact]
+    public void CreatedTablesAreOpenWithTheirConstraints()
+    {
+      Scalar("DROP TABLE products");
+      Connect();
+      Call(form, "webBrowser_Navigating", new CreateLink(), new WebBrowserNavigatingEventArgs(new Uri("file:///tmp/create"), ""));
+      Assert.True(Field<CrmDemoDataSet>(form, "crmDemoDataSet").EnforceConstraints);
+    }
+
     // The create link of the error page: under Mono the browser has no engine and shows no page.
     private class CreateLink : WebBrowser
     {
