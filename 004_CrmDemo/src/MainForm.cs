@@ -56,7 +56,10 @@ namespace CrmDemo
         nextControl.Parent = pnPage;
 
         if (currentControl != null)
+        {
           currentControl.Parent = null;
+          ((IBindingList)currentControl.dataLink.List).ListChanged -= new ListChangedEventHandler(content_ListChanged);
+        }
         currentControl = nextControl;
 
         IBindingList list = currentControl.dataLink.List as IBindingList;

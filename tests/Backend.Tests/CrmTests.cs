@@ -166,6 +166,15 @@ namespace Backend.Tests
       Assert.Equal("4 records count.", Status("toolStripStatusLabel2"));
     }
 
+    // Pages shown before must not count their tables over the page shown.
+    [Fact]
+    public void ConnectCountsThePageShown()
+    {
+      Page(1);
+      Connect();
+      Assert.Equal("3 records count.", Status("toolStripStatusLabel2"));
+    }
+
     [Fact]
     public void FiltersNarrowTheOrdersAndKeysClearThem()
     {
