@@ -59,6 +59,7 @@ namespace CrmDemo
         {
           currentControl.Parent = null;
           ((IBindingList)currentControl.dataLink.List).ListChanged -= new ListChangedEventHandler(content_ListChanged);
+          currentControl.Dispose();
         }
         currentControl = nextControl;
 
