@@ -110,9 +110,10 @@ namespace CrmDemo {
     }
 
     protected virtual DialogResult ShowEditForm(bool newRow) {
-      EditForm editForm = new EditForm();
-      editForm.SetEditControl(CreateEditControl());
-      return editForm.ShowDialog();
+      using (EditForm editForm = new EditForm()) {
+        editForm.SetEditControl(CreateEditControl());
+        return editForm.ShowDialog();
+      }
     }
 
     /// <summary>
