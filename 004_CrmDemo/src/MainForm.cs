@@ -12,7 +12,7 @@ namespace CrmDemo
   {
     /// <summary>
     /// MySQL error code compared with MySqlException.Code; only this code leads to the
-    /// table-creation page, and other MySQL errors raised here are caught with no message.
+    /// table-creation page, and other MySQL errors raised here are shown in a message box.
     /// </summary>
     const int SQL_INVALID_OBJECT_NUMBER = 1146;
 
@@ -96,6 +96,8 @@ namespace CrmDemo
         {
           ShowError(ex.Message, "table");
         }
+        else
+          MessageBox.Show(ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
       }
       finally
       {
