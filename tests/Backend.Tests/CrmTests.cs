@@ -164,12 +164,7 @@ namespace Backend.Tests
       Page(0);
       Assert.EndsWith(" - Contact", form.Text);
       Assert.Equal("4 records count.", Status("toolStripStatusLabel2"));
-    }
-
-    // Pages shown before must not count their tables over the page shown.
-    [Fact]
-    public void ConnectCountsThePageShown()
-    {
+      // Pages shown before count their tables no more.
       Page(1);
       Connect();
       Assert.Equal("3 records count.", Status("toolStripStatusLabel2"));
@@ -327,16 +322,8 @@ namespace Backend.Tests
       Call(form, "webBrowser_Navigating", new CreateLink(), new WebBrowserNavigatingEventArgs(new Uri("file:///tmp/create"), ""));
       Assert.Equal(4L, Scalar("SELECT COUNT(*) FROM orders"));
       Assert.Equal(4, Field<CrmDemoDataSet>(form, "crmDemoDataSet").Orders.Rows.Count);
-      Assert.False(Field<WebBrowser>(form, "webBrowser").Visible);
-    }
-
-    [Fact]
-    public void CreatedTablesAreOpenWithTheirConstraints()
-    {
-      Scalar("DROP TABLE products");
-      Connect();
-      Call(form, "webBrowser_Navigating", new CreateLink(), new WebBrowserNavigatingEventArgs(new Uri("file:///tmp/create"), ""));
       Assert.True(Field<CrmDemoDataSet>(form, "crmDemoDataSet").EnforceConstraints);
+      Assert.False(Field<WebBrowser>(form, "webBrowser").Visible);
     }
 
     // The create link of the error page: under Mono the browser has no engine and shows no page.
