@@ -118,20 +118,20 @@ namespace Devart.Common.Design
 			return info;
 		}
 
-		static EnvDTE.ProjectItem[] AddItem(EnvDTE.ProjectItem[] arr1, EnvDTE.ProjectItem a2)
+		static EnvDTE.ProjectItem[] AddItem(EnvDTE.ProjectItem[] arr1, EnvDTE.ProjectItem item)
 		{
 			EnvDTE.ProjectItem[] info;
 
 			if (arr1 == null)
 			{
 				info = new EnvDTE.ProjectItem[1];
-				info[0] = a2;
+				info[0] = item;
 			}
 			else
 			{
 				info = new EnvDTE.ProjectItem[arr1.Length+1];
 				System.Array.Copy(arr1, 0, info, 0, arr1.Length);
-				info[arr1.Length] = a2;
+				info[arr1.Length] = item;
 			}
 
 			return info;
