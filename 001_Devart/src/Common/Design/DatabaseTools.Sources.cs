@@ -13,19 +13,19 @@ namespace Devart.Common.Design
 			/// A command as the tools' SQL source: its text and parameters. Edits from the tools go
 			/// through the property descriptors, so the designer records them.
 			/// </summary>
-			class cv : DesignSqlSource
+			class CommandSqlSource : DesignSqlSource
 			{
 				protected readonly IDbCommand command;
 
-				protected cv(IDbCommand command, c helper)
+				protected CommandSqlSource(IDbCommand command, DbToolsDesignerHelper helper)
 					: base((IComponent)command, helper)
 				{
 					this.command = command;
 				}
 
-				public static DesignSqlSource a(IDbCommand command, c helper)
+				public static DesignSqlSource Get(IDbCommand command, DbToolsDesignerHelper helper)
 				{
-					return FindSource(command) ?? Register(command, new cv(command, helper));
+					return FindSource(command) ?? Register(command, new CommandSqlSource(command, helper));
 				}
 
 				public static DesignSqlSource Register(object component, DesignSqlSource source)
@@ -86,24 +86,24 @@ namespace Devart.Common.Design
 			/// A stored procedure call; with routine set the source is the routine itself, named by
 			/// the provider from the call text.
 			/// </summary>
-			class cw : cv
+			class StoredProcedureSqlSource : CommandSqlSource
 			{
 				private readonly bool routine;
 
-				private cw(IDbCommand command, c helper, bool routine)
+				private StoredProcedureSqlSource(IDbCommand command, DbToolsDesignerHelper helper, bool routine)
 					: base(command, helper)
 				{
 					this.routine = routine;
 				}
 
-				public static DesignSqlSource a(IDbCommand command, c helper, bool routine)
+				public static DesignSqlSource Create(IDbCommand command, DbToolsDesignerHelper helper, bool routine)
 				{
-					return Register(command, new cw(command, helper, routine));
+					return Register(command, new StoredProcedureSqlSource(command, helper, routine));
 				}
 
 				public override string Sql
 				{
-					get { return routine ? designerHelper.a().a(command.CommandText) : base.Sql; }
+					get { return routine ? designerHelper.GetProviderHelper().GetRoutineName(command.CommandText) : base.Sql; }
 					set { base.Sql = value; }
 				}
 			}
@@ -111,16 +111,16 @@ namespace Devart.Common.Design
 			/// <summary>
 			/// A query that is not text: a table or a procedure, run as the statement that reads it.
 			/// </summary>
-			class cx : cv
+			class ObjectQuerySqlSource : CommandSqlSource
 			{
-				private cx(IDbCommand command, c helper)
+				private ObjectQuerySqlSource(IDbCommand command, DbToolsDesignerHelper helper)
 					: base(command, helper)
 				{
 				}
 
-				public static DesignSqlSource a(IDbCommand command, c helper)
+				public static DesignSqlSource Create(IDbCommand command, DbToolsDesignerHelper helper)
 				{
-					return Register(command, new cx(command, helper));
+					return Register(command, new ObjectQuerySqlSource(command, helper));
 				}
 
 				public override string Sql
@@ -133,19 +133,19 @@ namespace Devart.Common.Design
 			/// <summary>
 			/// A script, or with textProperty "DumpText" a dump component: its text, no parameters.
 			/// </summary>
-			class ct : DesignSqlSource
+			class ScriptSqlSource : DesignSqlSource
 			{
 				private readonly string textProperty;
 
-				protected ct(IComponent component, c helper, string textProperty)
+				protected ScriptSqlSource(IComponent component, DbToolsDesignerHelper helper, string textProperty)
 					: base(component, helper)
 				{
 					this.textProperty = textProperty;
 				}
 
-				public static DesignSqlSource a(DbScript script, c helper)
+				public static DesignSqlSource Get(DbScript script, DbToolsDesignerHelper helper)
 				{
-					return FindSource(script) ?? cv.Register(script, new ct(script, helper, "ScriptText"));
+					return FindSource(script) ?? CommandSqlSource.Register(script, new ScriptSqlSource(script, helper, "ScriptText"));
 				}
 
 				private PropertyDescriptorCollection Properties
@@ -185,16 +185,16 @@ namespace Devart.Common.Design
 				}
 			}
 
-			class cu : ct
+			class DumpSqlSource : ScriptSqlSource
 			{
-				private cu(Component dump, c helper)
+				private DumpSqlSource(Component dump, DbToolsDesignerHelper helper)
 					: base(dump, helper, "DumpText")
 				{
 				}
 
-				public static DesignSqlSource a(Component dump, c helper)
+				public static DesignSqlSource Get(Component dump, DbToolsDesignerHelper helper)
 				{
-					return FindSource(dump) ?? cv.Register(dump, new cu(dump, helper));
+					return FindSource(dump) ?? CommandSqlSource.Register(dump, new DumpSqlSource(dump, helper));
 				}
 			}
 		}

@@ -21,7 +21,7 @@ namespace Devart.Common.Design
 
 		public static bool IsToolsAvailable()
 		{
-			if (DesignHelpers.GetIdeVersion() == ToolsState.b)
+			if (DesignHelpers.GetIdeVersion() == ToolsState.Unknown)
 				return false;
 			return true;
 		}
@@ -57,27 +57,27 @@ namespace Devart.Common.Design
 			toolsHelper.LoadConnections(connections);
 		}
 
-		internal static void ExecuteCommand(IDbCommand command, c designerHelper)
+		internal static void ExecuteCommand(IDbCommand command, DbToolsDesignerHelper designerHelper)
 		{
-			EnsureHelper(designerHelper.b(), designerHelper.a().DbToolsProviderGuid);
+			EnsureHelper(designerHelper.GetServiceProvider(), designerHelper.GetProviderHelper().DbToolsProviderGuid);
 			toolsHelper.ExecuteCommand(command, designerHelper);
 		}
 		
-		internal static void ExecuteScript(DbScript script, c designerHelper)
+		internal static void ExecuteScript(DbScript script, DbToolsDesignerHelper designerHelper)
 		{
-			EnsureHelper(designerHelper.b(), designerHelper.a().DbToolsProviderGuid);
+			EnsureHelper(designerHelper.GetServiceProvider(), designerHelper.GetProviderHelper().DbToolsProviderGuid);
 			toolsHelper.ExecuteScript(script, designerHelper);
 		}
 
-		internal static void ExecuteDump(Component dump, c designerHelper)
+		internal static void ExecuteDump(Component dump, DbToolsDesignerHelper designerHelper)
 		{
-			EnsureHelper(designerHelper.b(), designerHelper.a().DbToolsProviderGuid);
+			EnsureHelper(designerHelper.GetServiceProvider(), designerHelper.GetProviderHelper().DbToolsProviderGuid);
 			toolsHelper.ExecuteDump(dump, designerHelper);
 		}
 
-		internal static void ExecuteStoredProcedure(IDbCommand command, c designerHelper, bool flag)
+		internal static void ExecuteStoredProcedure(IDbCommand command, DbToolsDesignerHelper designerHelper, bool flag)
 		{
-			EnsureHelper(designerHelper.b(), designerHelper.a().DbToolsProviderGuid);
+			EnsureHelper(designerHelper.GetServiceProvider(), designerHelper.GetProviderHelper().DbToolsProviderGuid);
 			toolsHelper.ExecuteStoredProcedure(command, designerHelper, flag);
 		}
 
@@ -85,10 +85,10 @@ namespace Devart.Common.Design
 		/// Tool-window activation is attempted first, and any failure from it is ignored so the
 		/// query still runs.
 		/// </summary>
-		internal static void RefreshAndExecuteQuery(IDbCommand command, c designerHelper)
+		internal static void RefreshAndExecuteQuery(IDbCommand command, DbToolsDesignerHelper designerHelper)
 		{
-			TryActivateToolWindow(designerHelper.b());
-			EnsureHelper(designerHelper.b(), designerHelper.a().DbToolsProviderGuid);
+			TryActivateToolWindow(designerHelper.GetServiceProvider());
+			EnsureHelper(designerHelper.GetServiceProvider(), designerHelper.GetProviderHelper().DbToolsProviderGuid);
 			toolsHelper.ExecuteQuery(command, designerHelper);
 		}
 
@@ -115,39 +115,39 @@ namespace Devart.Common.Design
 			toolsHelper.FindConnectionInExplorer(connection);
 		}
 
-		internal static void FindInDatabaseExplorer3(IComponent connection, IServiceProvider serviceProvider, string providerGuid, string objectType, string objectName)
+		internal static void FindInDatabaseExplorer(IComponent connection, IServiceProvider serviceProvider, string providerGuid, string objectType, string objectName)
 		{
 			EnsureHelper(serviceProvider, providerGuid);
-			toolsHelper.FindInDatabaseExplorer2(connection, objectType, objectName);
+			toolsHelper.FindInDatabaseExplorer(connection, objectType, objectName);
 		}
 
-		internal static void OpenDatabaseObject(IDbCommand command, c designerHelper)
+		internal static void OpenDatabaseObject(IDbCommand command, DbToolsDesignerHelper designerHelper)
 		{
-			EnsureHelper(designerHelper.b(), designerHelper.a().DbToolsProviderGuid);
+			EnsureHelper(designerHelper.GetServiceProvider(), designerHelper.GetProviderHelper().DbToolsProviderGuid);
 			toolsHelper.OpenDatabaseObject(command, designerHelper);
 		}
 
-		internal static void EditCommandSql(IDbCommand command, c designerHelper)
+		internal static void EditCommandSql(IDbCommand command, DbToolsDesignerHelper designerHelper)
 		{
-			EnsureHelper(designerHelper.b(), designerHelper.a().DbToolsProviderGuid);
+			EnsureHelper(designerHelper.GetServiceProvider(), designerHelper.GetProviderHelper().DbToolsProviderGuid);
 			toolsHelper.EditCommandSql(command, designerHelper);
 		}
 
-		internal static void EditScript(DbScript script, c designerHelper)
+		internal static void EditScript(DbScript script, DbToolsDesignerHelper designerHelper)
 		{
-			EnsureHelper(designerHelper.b(), designerHelper.a().DbToolsProviderGuid);
+			EnsureHelper(designerHelper.GetServiceProvider(), designerHelper.GetProviderHelper().DbToolsProviderGuid);
 			toolsHelper.EditScript(script, designerHelper);
 		}
 
-		internal static void EditDump(Component dump, c designerHelper)
+		internal static void EditDump(Component dump, DbToolsDesignerHelper designerHelper)
 		{
-			EnsureHelper(designerHelper.b(), designerHelper.a().DbToolsProviderGuid);
+			EnsureHelper(designerHelper.GetServiceProvider(), designerHelper.GetProviderHelper().DbToolsProviderGuid);
 			toolsHelper.EditDump(dump, designerHelper);
 		}
 
-		internal static void EditCommand(IDbCommand command, c designerHelper)
+		internal static void EditCommand(IDbCommand command, DbToolsDesignerHelper designerHelper)
 		{
-			EnsureHelper(designerHelper.b(), designerHelper.a().DbToolsProviderGuid);
+			EnsureHelper(designerHelper.GetServiceProvider(), designerHelper.GetProviderHelper().DbToolsProviderGuid);
 			toolsHelper.EditCommand(command, designerHelper);
 		}
 
@@ -273,7 +273,7 @@ namespace Devart.Common.Design
 			/// before execution. Exceptions raised inside the tools service are swallowed, so a
 			/// failed execution does nothing visible here.
 			/// </summary>
-			public void ExecuteCommand(IDbCommand command, c designerHelper)
+			public void ExecuteCommand(IDbCommand command, DbToolsDesignerHelper designerHelper)
 			{
 				if (command == null)
 					throw new ArgumentNullException("command");
@@ -281,36 +281,36 @@ namespace Devart.Common.Design
 				{
 					if (service != null)
 						ExecuteSource(command.CommandType == CommandType.StoredProcedure
-							? (ISqlSource)cw.a(command, designerHelper, false)
-							: cv.a(command, designerHelper));
+							? StoredProcedureSqlSource.Create(command, designerHelper, false)
+							: CommandSqlSource.Get(command, designerHelper));
 				}
 				catch
 				{
 				}
 			}
 
-			public void ExecuteScript(DbScript script, c designerHelper)
+			public void ExecuteScript(DbScript script, DbToolsDesignerHelper designerHelper)
 			{
 				if (script == null)
 					throw new ArgumentNullException("script");
 				try
 				{
 					if (service != null)
-						ExecuteSource(ct.a(script, designerHelper));
+						ExecuteSource(ScriptSqlSource.Get(script, designerHelper));
 				}
 				catch
 				{
 				}
 			}
 
-			public void ExecuteDump(Component dump, c designerHelper)
+			public void ExecuteDump(Component dump, DbToolsDesignerHelper designerHelper)
 			{
 				if (dump == null)
 					throw new ArgumentNullException("dump");
 				try
 				{
 					if (service != null)
-						ExecuteSource(cu.a(dump, designerHelper));
+						ExecuteSource(DumpSqlSource.Get(dump, designerHelper));
 				}
 				catch
 				{
@@ -322,7 +322,7 @@ namespace Devart.Common.Design
 			/// touching the service. The flag is passed straight to ExecuteSql in place of the
 			/// fixed true.
 			/// </summary>
-			public void ExecuteStoredProcedure(IDbCommand command, c designerHelper, bool flag)
+			public void ExecuteStoredProcedure(IDbCommand command, DbToolsDesignerHelper designerHelper, bool flag)
 			{
 				if (command == null)
 					throw new ArgumentNullException("command");
@@ -331,7 +331,7 @@ namespace Devart.Common.Design
 				try
 				{
 					if (service != null)
-						this.ExecuteSource((ISqlSource)cw.a(command, designerHelper, true), flag);
+						this.ExecuteSource(StoredProcedureSqlSource.Create(command, designerHelper, true), flag);
 				}
 				catch
 				{
@@ -343,7 +343,7 @@ namespace Devart.Common.Design
 			/// Execution goes through QuerySource, which passes false where ExecuteSource passes
 			/// true.
 			/// </summary>
-			public void ExecuteQuery(IDbCommand command, c designerHelper)
+			public void ExecuteQuery(IDbCommand command, DbToolsDesignerHelper designerHelper)
 			{
 				if (command == null)
 					throw new ArgumentNullException("command");
@@ -351,8 +351,8 @@ namespace Devart.Common.Design
 				{
 					if (service != null)
 						this.QuerySource(command.CommandType == CommandType.Text
-							? (ISqlSource)cv.a(command, designerHelper)
-							: cx.a(command, designerHelper));
+							? CommandSqlSource.Get(command, designerHelper)
+							: ObjectQuerySqlSource.Create(command, designerHelper));
 				}
 				catch
 				{
@@ -385,7 +385,7 @@ namespace Devart.Common.Design
 				}
 			}
 
-			public void FindInDatabaseExplorer2(IComponent connection, string objectType, string objectName)
+			public void FindInDatabaseExplorer(IComponent connection, string objectType, string objectName)
 			{
 				if (connection == null)
 					throw new ArgumentNullException("connection");
@@ -399,49 +399,49 @@ namespace Devart.Common.Design
 				}
 			}
 
-			public void EditCommandSql(IDbCommand command, c designerHelper)
+			public void EditCommandSql(IDbCommand command, DbToolsDesignerHelper designerHelper)
 			{
 				if (command == null)
 					throw new ArgumentNullException("command");
 				try
 				{
 					if (service != null)
-						this.EditSource(cv.a(command, designerHelper));
+						this.EditSource(CommandSqlSource.Get(command, designerHelper));
 				}
 				catch
 				{
 				}
 			}
 
-			public void EditScript(DbScript script, c designerHelper)
+			public void EditScript(DbScript script, DbToolsDesignerHelper designerHelper)
 			{
 				if (script == null)
 					throw new ArgumentNullException("script");
 				try
 				{
 					if (service != null)
-						this.EditSource(ct.a(script, designerHelper));
+						this.EditSource(ScriptSqlSource.Get(script, designerHelper));
 				}
 				catch
 				{
 				}
 			}
 
-			public void EditDump(Component dump, c designerHelper)
+			public void EditDump(Component dump, DbToolsDesignerHelper designerHelper)
 			{
 				if (dump == null)
 					throw new ArgumentNullException("dump");
 				try
 				{
 					if (service != null)
-						this.EditSource(cu.a(dump, designerHelper));
+						this.EditSource(DumpSqlSource.Get(dump, designerHelper));
 				}
 				catch
 				{
 				}
 			}
 
-			public void EditCommand(IDbCommand command, c designerHelper)
+			public void EditCommand(IDbCommand command, DbToolsDesignerHelper designerHelper)
 			{
 				if (command == null)
 					throw new ArgumentNullException("command");
@@ -455,7 +455,7 @@ namespace Devart.Common.Design
 				}
 			}
 
-			public void OpenDatabaseObject(IDbCommand command, c designerHelper)
+			public void OpenDatabaseObject(IDbCommand command, DbToolsDesignerHelper designerHelper)
 			{
 				if (command == null)
 					throw new ArgumentNullException("command");
@@ -573,10 +573,10 @@ namespace Devart.Common.Design
 			/// Same as EditSource, but passes true to EditSql and always uses the wrapper used for
 			/// Text commands, regardless of CommandType.
 			/// </summary>
-			void EditCommandSource(IDbCommand command, c designerHelper)
+			void EditCommandSource(IDbCommand command, DbToolsDesignerHelper designerHelper)
 			{
 				ISqlSourceNotifier notifier;
-				DesignSqlSource source = cv.a(command, designerHelper);
+				DesignSqlSource source = CommandSqlSource.Get(command, designerHelper);
 				((IDbToolsService)service).EditSql(source, true, out notifier);
 				source.SetNotifier(notifier);
 			}
@@ -585,7 +585,7 @@ namespace Devart.Common.Design
 			/// Reads only the result schema. The editor opens only when every column comes from one
 			/// base table and schema; mixed sources leave both names null and nothing opens.
 			/// </summary>
-			void EditDatabaseObject(IDbCommand command, c designerHelper)
+			void EditDatabaseObject(IDbCommand command, DbToolsDesignerHelper designerHelper)
 			{
 				if (command.Connection == null)
 					throw new InvalidOperationException("Connection not specified.");
@@ -642,18 +642,16 @@ namespace Devart.Common.Design
 					// Stored procedures skip the schema query. The name is taken from the command
 					// text through the provider helper.
 					command.Connection.Close();
-					String procedureName = designerHelper.a().a(command.CommandText);
+					String procedureName = designerHelper.GetProviderHelper().GetRoutineName(command.CommandText);
 					((IDbToolsService)service).EditDatabaseObject(command.Connection.ConnectionString, "Function,Procedure", procedureName);
 				}
 			}
 
-			[System.Runtime.CompilerServices.SpecialName]
 			public string ProviderId()
 			{
 				return providerId;
 			}
 
-			[System.Runtime.CompilerServices.SpecialName]
 			public bool IsAvailable()
 			{
 				return service != null;
@@ -671,11 +669,11 @@ namespace Devart.Common.Design
 			abstract class DesignSqlSource : ISqlSource
 			{
 				protected readonly IComponent designComponent;
-				protected readonly c designerHelper;
+				protected readonly DbToolsDesignerHelper designerHelper;
 				private readonly string designerName;
 				ISqlSourceNotifier notifier;
 
-				protected DesignSqlSource(IComponent component, c helper)
+				protected DesignSqlSource(IComponent component, DbToolsDesignerHelper helper)
 				{
 					if (component == null)
 						throw new ArgumentNullException("component");
@@ -790,7 +788,7 @@ namespace Devart.Common.Design
 				{
 					if ((e.Designer != null) && (trackedHosts.Contains(e.Designer)))
 					{
-						DatabaseTools.NotifyDesignerClosing(designerName, designerHelper.b(), designerHelper.a().DbToolsProviderGuid);
+						DatabaseTools.NotifyDesignerClosing(designerName, designerHelper.GetServiceProvider(), designerHelper.GetProviderHelper().DbToolsProviderGuid);
 						trackedHosts.Remove(e.Designer);
 					}
 				}
@@ -807,7 +805,7 @@ namespace Devart.Common.Design
 						if (notifier != null)
 							if (e.Component == designComponent || 
 								(e.Component is DbDataTable && ((DbDataTable)e.Component).SelectCommand == designComponent) || 
-								(e.Component is Devart.Common.DbDataAdapter && ((System.Data.Common.DbDataAdapter)(Devart.Common.DbDataAdapter)e.Component).SelectCommand == designComponent))
+								(e.Component is Devart.Common.DbDataAdapter && ((System.Data.Common.DbDataAdapter)e.Component).SelectCommand == designComponent))
 								if (((e.Member != null) && (e.Member.Name != "Name")) ||
 									e.Member == null)
 									notifier.OnSqlSourceChanged();

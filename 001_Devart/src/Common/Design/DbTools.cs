@@ -6,17 +6,17 @@ using Microsoft.Win32;
 namespace Devart.Common.Design
 {
 	/// <summary>
-	/// The designer side of a call into the database tools: the provider's helper (a) and the
-	/// designer that answers for the host's services (b).
+	/// The designer side of a call into the database tools: the provider's helper and the
+	/// designer that answers for the host's services.
 	/// </summary>
-	internal abstract class c
+	internal abstract class DbToolsDesignerHelper
 	{
-		internal abstract DbToolsProviderHelper a();
+		internal abstract DbToolsProviderHelper GetProviderHelper();
 
-		internal abstract IServiceProvider b();
+		internal abstract IServiceProvider GetServiceProvider();
 	}
 
-	internal class DbToolsCommandSource : c
+	internal class DbToolsCommandSource : DbToolsDesignerHelper
 	{
 		private readonly IServiceProvider designer;
 		private readonly DbToolsProviderHelper provider;
@@ -27,12 +27,12 @@ namespace Devart.Common.Design
 			this.provider = provider;
 		}
 
-		internal override DbToolsProviderHelper a()
+		internal override DbToolsProviderHelper GetProviderHelper()
 		{
 			return provider;
 		}
 
-		internal override IServiceProvider b()
+		internal override IServiceProvider GetServiceProvider()
 		{
 			return designer;
 		}
@@ -86,8 +86,8 @@ namespace Devart.Common.Design
 	}
 
 	/// <summary>
-	/// The IDE release the designer runs in; b is the state with no database tools, outside a
-	/// known IDE.
+	/// The IDE release the designer runs in; Unknown outside a known IDE, where there are no
+	/// database tools.
 	/// </summary>
 	internal enum ToolsState
 	{
@@ -95,7 +95,6 @@ namespace Devart.Common.Design
 		VS2002,
 		VS2003,
 		VS2005,
-		VS2008,
-		b = Unknown
+		VS2008
 	}
 }

@@ -18,7 +18,7 @@ namespace Devart.Common.Design
 		/// <summary>
 		/// The routine a stored procedure command calls: "CALL db.proc(1, 2)" gives "db.proc".
 		/// </summary>
-		internal virtual string a(string commandText)
+		internal virtual string GetRoutineName(string commandText)
 		{
 			string text = commandText.Trim();
 			if (text.StartsWith("CALL ", System.StringComparison.OrdinalIgnoreCase))
