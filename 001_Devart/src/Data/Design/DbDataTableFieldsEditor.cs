@@ -47,12 +47,12 @@ namespace Devart.Data.Design
 	{
 	}
 
-	internal static class e
+	internal static class FieldList
 	{
 		/// <summary>
 		/// The names of a field list: "id; name" gives "id" and "name".
 		/// </summary>
-		public static string[] h(string fields)
+		public static string[] GetNames(string fields)
 		{
 			return fields == null ? new string[0] : Array.ConvertAll(fields.Split(new char[] { ';', ',' }, StringSplitOptions.RemoveEmptyEntries), field => field.Trim());
 		}

@@ -8,14 +8,14 @@ using Devart.Common.Design;
 namespace Devart.Data.MySql.Design
 {
 	/// <summary>
-	/// Pre-checks the fields taken from UpdatingKeyFields after passing them through e.h.
+	/// Pre-checks the fields taken from UpdatingKeyFields after passing them through FieldList.GetNames.
 	/// </summary>
 	public class MySqlDataTableKeyFieldsEditor : DbDataTableFieldsEditor
 	{
 		protected override string[] GetCheckedItems(object instance)
 		{
 			DbDataTable dataTable = (DbDataTable)instance;
-			return e.h(dataTable.UpdatingKeyFields);
+			return FieldList.GetNames(dataTable.UpdatingKeyFields);
 		}
 	}
 }
