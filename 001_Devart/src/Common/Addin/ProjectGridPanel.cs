@@ -107,42 +107,42 @@ namespace Devart.Common.Addin
 			foreach (ArrayList controls in rowControls) {
 				// Slot 4 holds the Fix button, or null for rows without an action. The is-check
 				// also rejects the null.
-				System.Windows.Forms.Control temp = (Control)controls[4];
-				if (temp is Button) {
+				System.Windows.Forms.Control button = (Control)controls[4];
+				if (button is Button) {
 					if (vertScrollVisible) {
-						temp.Left += deltaSizeOnVisVScroll;
+						button.Left += deltaSizeOnVisVScroll;
 					}
 					if (hideVertScroll) {
-						temp.Location = new Point(temp.Location.X - autoWidth, temp.Location.Y);
+						button.Location = new Point(button.Location.X - autoWidth, button.Location.Y);
 					}
-					temp.Anchor = AnchorStyles.Top | AnchorStyles.Right;
-					temp.BackColor = SystemColors.ButtonFace;
-					temp.ForeColor = SystemColors.ControlText;
+					button.Anchor = AnchorStyles.Top | AnchorStyles.Right;
+					button.BackColor = SystemColors.ButtonFace;
+					button.ForeColor = SystemColors.ControlText;
 				}
 				// Slot 1 holds the inner image panel. Its parent is the bordered cell, and that
 				// cell is the control actually resized.
-				System.Windows.Forms.Control temp1 = (Control)controls[1];
-				if (temp1 is Panel && temp1.Parent != null) {
+				System.Windows.Forms.Control imagePanel = (Control)controls[1];
+				if (imagePanel is Panel && imagePanel.Parent != null) {
 					if (vertScrollVisible) {
-						temp1.Parent.Width += deltaSizeOnVisVScroll;
+						imagePanel.Parent.Width += deltaSizeOnVisVScroll;
 					}
 					if (hideVertScroll) {
-						temp1.Parent.Size = new Size(temp1.Parent.Size.Width - autoWidth, temp1.Parent.Size.Height);
+						imagePanel.Parent.Size = new Size(imagePanel.Parent.Size.Width - autoWidth, imagePanel.Parent.Size.Height);
 					}
-					temp1.Parent.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
+					imagePanel.Parent.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
 					// A new handler is attached on every call. Repeated calls therefore add
 					// duplicate handlers that all set the same width.
-					temp1.Resize += new EventHandler(panel_Resize);
+					imagePanel.Resize += new EventHandler(panel_Resize);
 				}
-				System.Windows.Forms.Control temp2 = (Control)controls[2];
-				if (temp2 is RichTextBox) {
+				System.Windows.Forms.Control textBox = (Control)controls[2];
+				if (textBox is RichTextBox) {
 					if (vertScrollVisible) {
-						temp2.Width += deltaSizeOnVisVScroll;
+						textBox.Width += deltaSizeOnVisVScroll;
 					}
 					if (hideVertScroll) {
-						temp2.Size = new System.Drawing.Size(temp2.Size.Width - autoWidth, temp2.Size.Height);
+						textBox.Size = new System.Drawing.Size(textBox.Size.Width - autoWidth, textBox.Size.Height);
 					}
-					temp2.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
+					textBox.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
 				}
 			}
 		}

@@ -116,43 +116,43 @@ namespace Devart.Common.Design
 			// The -1 checks below always pass on their first test. Each later check fills the
 			// connection level only if the earlier sources left it at -1, so the table's own
 			// connection takes precedence, then the select command's, then the data set's.
-			int connectionTransactionLevel = -1;
-			int commandTransactionLevel = -1;
+			int connectionLevel = -1;
+			int commandLevel = -1;
 
-			if (connectionTransactionLevel == -1)
+			if (connectionLevel == -1)
 			{
 				if (table.Connection != null)
-					connectionTransactionLevel = 1;
+					connectionLevel = 1;
 				else
 					if (IsVisible(table, "Connection"))
-						connectionTransactionLevel = 0;
+						connectionLevel = 0;
 			}
-			if (commandTransactionLevel == -1)
+			if (commandLevel == -1)
 			{
 				if (table.SelectCommand != null)
-					commandTransactionLevel = 1;
+					commandLevel = 1;
 				else
 					if (IsVisible(table, "SelectCommand"))
-						commandTransactionLevel = 0;
+						commandLevel = 0;
 			}
-			if (connectionTransactionLevel == -1 && table.SelectCommand != null)
+			if (connectionLevel == -1 && table.SelectCommand != null)
 			{
 				if (table.SelectCommand.Connection != null)
-					connectionTransactionLevel = 1;
+					connectionLevel = 1;
 				else
 					if (IsVisible(table.SelectCommand, "Connection"))
-						connectionTransactionLevel = 0;
+						connectionLevel = 0;
 			}
-			if (connectionTransactionLevel == -1 && table.DataSet is Devart.Common.DbDataSet)
+			if (connectionLevel == -1 && table.DataSet is Devart.Common.DbDataSet)
 			{
 				if ((table.DataSet as Devart.Common.DbDataSet).Connection != null)
-					connectionTransactionLevel = 1;
+					connectionLevel = 1;
 				else
 					if (IsVisible(table.DataSet, "Connection"))
-						connectionTransactionLevel = 0;
+						connectionLevel = 0;
 			}
 
-			return connectionTransactionLevel >= commandTransactionLevel ? commandTransactionLevel : connectionTransactionLevel;
+			return connectionLevel >= commandLevel ? commandLevel : connectionLevel;
 		}
 
 		/// <summary>

@@ -50,7 +50,7 @@ namespace Devart.Common.Design
 					// not kept.
 					designer.CurrentConnection.ConnectionString = value.ConnectionString;
 					DbSqlDataSourceDesigner.UpdateCaption(designer.CurrentConnection);
-					((SqlDataSource)(DbSqlDataSource)designer.Component).ConnectionString = value.ConnectionString;
+					((SqlDataSource)designer.Component).ConnectionString = value.ConnectionString;
 				}
 			}
 		}
@@ -65,23 +65,23 @@ namespace Devart.Common.Design
 
 			System.Data.Common.DbDataAdapter adapter = designer.CreateDataAdapter();
 
-			DbConnection conn1 = designer.CreateConnection();
-			conn1.ConnectionString = dataSource.ConnectionString;
+			DbConnection connection = designer.CreateConnection();
+			connection.ConnectionString = dataSource.ConnectionString;
 
 			// The select command is always built, even when empty; the other commands are added
 			// only when they have text, so the editor sees null for missing ones.
-			adapter.SelectCommand = CreateCommand(conn1, dataSource.SelectCommand, dataSource.SelectCommandType, dataSource.SelectParameters, designer);
+			adapter.SelectCommand = CreateCommand(connection, dataSource.SelectCommand, dataSource.SelectCommandType, dataSource.SelectParameters, designer);
 			if(!String.IsNullOrEmpty(dataSource.DeleteCommand))
 			{
-				adapter.DeleteCommand = CreateCommand(conn1, dataSource.DeleteCommand, dataSource.DeleteCommandType, dataSource.DeleteParameters, designer);
+				adapter.DeleteCommand = CreateCommand(connection, dataSource.DeleteCommand, dataSource.DeleteCommandType, dataSource.DeleteParameters, designer);
 			}
 			if(!String.IsNullOrEmpty(dataSource.UpdateCommand))
 			{
-				adapter.UpdateCommand = CreateCommand(conn1, dataSource.UpdateCommand, dataSource.UpdateCommandType, dataSource.UpdateParameters, designer);
+				adapter.UpdateCommand = CreateCommand(connection, dataSource.UpdateCommand, dataSource.UpdateCommandType, dataSource.UpdateParameters, designer);
 			}
 			if(!String.IsNullOrEmpty(dataSource.InsertCommand))
 			{
-				adapter.InsertCommand = CreateCommand(conn1, dataSource.InsertCommand, dataSource.InsertCommandType, dataSource.InsertParameters, designer);
+				adapter.InsertCommand = CreateCommand(connection, dataSource.InsertCommand, dataSource.InsertCommandType, dataSource.InsertParameters, designer);
 			}
 
 			// The adapter is put into a fresh container so the editor receives a sited component.
@@ -164,7 +164,7 @@ namespace Devart.Common.Design
 			}
 			editor.Dispose();
 			container.Dispose();
-			conn1.Dispose();
+			connection.Dispose();
 		}
 
 		/// <summary>

@@ -268,9 +268,9 @@ namespace Devart.Common.Design
 			DbConnection factoryConnection = null;
 			if(Component.Site != null)
 			{
-				IDataEnvironment t = (IDataEnvironment)Component.Site.GetService(typeof(IDataEnvironment));
-				if(t != null)
-					factoryConnection = t.GetDesignTimeConnection(dtc);
+				IDataEnvironment dataEnvironment = (IDataEnvironment)Component.Site.GetService(typeof(IDataEnvironment));
+				if(dataEnvironment != null)
+					factoryConnection = dataEnvironment.GetDesignTimeConnection(dtc);
 			}
 
 			if(factoryConnection == null)
@@ -281,17 +281,17 @@ namespace Devart.Common.Design
 			DbProviderFactory factory = DbProviderFactories.GetFactory(dtc.ProviderName);
 			if(factory != null)
 			{
-				DbCommand command1 = factory.CreateCommand();
-				command1.CommandText = command;
-				command1.Connection = factoryConnection;
-				command1.CommandType = commandType == SqlDataSourceCommandType.Text ? CommandType.Text : CommandType.StoredProcedure;
-				DeriveParameters(dtc.ProviderName, command1);
+				DbCommand dbCommand = factory.CreateCommand();
+				dbCommand.CommandText = command;
+				dbCommand.Connection = factoryConnection;
+				dbCommand.CommandType = commandType == SqlDataSourceCommandType.Text ? CommandType.Text : CommandType.StoredProcedure;
+				DeriveParameters(dtc.ProviderName, dbCommand);
 
-				Parameter[] parameters = new Parameter[command1.Parameters.Count];
+				Parameter[] parameters = new Parameter[dbCommand.Parameters.Count];
 
-				for(int i = 0; i < command1.Parameters.Count; i++)
+				for(int i = 0; i < dbCommand.Parameters.Count; i++)
 				{
-					IDataParameter param = command1.Parameters[i];
+					IDataParameter param = dbCommand.Parameters[i];
 					// A null entry leaves a null slot in the returned array at the same index.
 					if(param != null)
 					{

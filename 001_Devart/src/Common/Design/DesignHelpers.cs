@@ -161,11 +161,11 @@ namespace Devart.Common.Design
         registryKey.SetValue(WIDTH_NAME, form.Width);
         registryKey.SetValue(HEIGTH_NAME, form.Height);
       }
-      // Only Maximized is persisted; a minimized form is saved as state 0 so it reopens visible.
+      // Only Maximized is persisted; a minimized form is saved as Normal so it reopens visible.
       if (form.WindowState == FormWindowState.Maximized)
-        registryKey.SetValue(STATE_NAME, 2);
+        registryKey.SetValue(STATE_NAME, (int)FormWindowState.Maximized);
       else
-        registryKey.SetValue(STATE_NAME, 0);
+        registryKey.SetValue(STATE_NAME, (int)FormWindowState.Normal);
       registryKey.Close();
     }
 
