@@ -29,11 +29,11 @@ namespace Devart.Common.Entity
 
 		protected abstract DbParameterBase CreateParameter(string name, object value);
 
-		internal virtual void CreateParameter(DbParameterBase key, object value, DbType dbType, TypeUsage usage)
+		internal virtual void CreateParameter(DbParameterBase parameter, object value, DbType dbType, TypeUsage usage)
 		{
-			key.DbType = dbType;
-			key.IsNullable = usage.IsNullable();
-			key.Value = value ?? DBNull.Value;
+			parameter.DbType = dbType;
+			parameter.IsNullable = usage.IsNullable();
+			parameter.Value = value ?? DBNull.Value;
 		}
 
 		private NotSupportedException Unsupported(DbExpression e)

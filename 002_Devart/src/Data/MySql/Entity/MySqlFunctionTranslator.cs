@@ -31,8 +31,7 @@ namespace Devart.Data.MySql.Entity
 
     protected override void WriteParameterCast(DbParameterBase parameter, TypeUsage usage)
     {
-      MySqlParameter oparam = (MySqlParameter)parameter;
-      MySqlTypeMap.SetupParameterMySqlType(oparam, usage);
+      MySqlTypeMap.SetupParameterMySqlType((MySqlParameter)parameter, usage);
     }
 
     /// <summary>
@@ -270,7 +269,7 @@ namespace Devart.Data.MySql.Entity
 
           // Returning-column types are collected only when the tree returns values; they are used
           // to read back server-generated columns.
-          if ((ut.Returning != null) && (ut.Returning != null))
+          if (ut.Returning != null)
             columnTypes = EntitySqlGenerator.GetColumnTypes(ut.Returning);
 
           generator.GenerateSql(ut, command, manifest);
@@ -279,7 +278,7 @@ namespace Devart.Data.MySql.Entity
         {
           DbInsertCommandTree it = (DbInsertCommandTree)tree;
   
-          if ((it.Returning != null) && (it.Returning != null))
+          if (it.Returning != null)
             columnTypes = EntitySqlGenerator.GetColumnTypes(it.Returning);
 
           generator.GenerateSql(it, command, manifest);
@@ -308,24 +307,24 @@ namespace Devart.Data.MySql.Entity
     public override FragmentSql Visit(DbSkipExpression e)
     {
       DistinctData outerDistinctData;
-      MySqlFragmentSql s2 = (MySqlFragmentSql)ProcessArgument(e.Input.Expression, e.Input.VariableName, e.Input.VariableType, out outerDistinctData);
-      if (!IsCompatibleWithLimitExpression(s2, e.ExpressionKind))
-        s2 = (MySqlFragmentSql)ProcessArgument(s2, e.Input.VariableName, e.Input.VariableType, out outerDistinctData);
+      MySqlFragmentSql select = (MySqlFragmentSql)ProcessArgument(e.Input.Expression, e.Input.VariableName, e.Input.VariableType, out outerDistinctData);
+      if (!IsCompatibleWithLimitExpression(select, e.ExpressionKind))
+        select = (MySqlFragmentSql)ProcessArgument(select, e.Input.VariableName, e.Input.VariableType, out outerDistinctData);
       // The offset counts rows in the order of the Skip's own sort keys.
-      PostprocessArgument(s2, e.Input.VariableName, outerDistinctData, true);
-      AddSortKeys(s2, e.SortOrder);
+      PostprocessArgument(select, e.Input.VariableName, outerDistinctData, true);
+      AddSortKeys(select, e.SortOrder);
 
       LimitData limitData;
 
       // For example, skip 10 over an existing limit of 5 gives offset 10 and limit 5.
-      if (s2.Limit == null)
+      if (select.Limit == null)
         limitData = new LimitData(GetTextConverter(e.Count), null);
       else
-        limitData = new LimitData(GetTextConverter(e.Count), s2.Limit.Limit);
+        limitData = new LimitData(GetTextConverter(e.Count), select.Limit.Limit);
 
-      s2.Limit = limitData;
+      select.Limit = limitData;
 
-      return s2;
+      return select;
     }
 
     /// <summary>
@@ -334,26 +333,26 @@ namespace Devart.Data.MySql.Entity
     /// </summary>
     public override FragmentSql Visit(DbLimitExpression e)
     {
-      MySqlFragmentSql s2 = (MySqlFragmentSql)ProcessArgument(e.Argument, false);
-      DistinctData d2Data;
+      MySqlFragmentSql select = (MySqlFragmentSql)ProcessArgument(e.Argument, false);
+      DistinctData outerDistinctData;
 
-      if (!IsCompatibleWithLimitExpression(s2, e.ExpressionKind))
+      if (!IsCompatibleWithLimitExpression(select, e.ExpressionKind))
       {
         var typeUsage = e.Argument.ResultType.GetMetadata();
-        s2 = (MySqlFragmentSql)ProcessArgument(s2, "top", typeUsage, out d2Data);
-        PostprocessArgument(s2, "top", d2Data, false);
+        select = (MySqlFragmentSql)ProcessArgument(select, "top", typeUsage, out outerDistinctData);
+        PostprocessArgument(select, "top", outerDistinctData, false);
       }
 
       LimitData limitData;
 
-      if (s2.Limit == null)
+      if (select.Limit == null)
         limitData = new LimitData(null, GetTextConverter(e.Limit));
       else
-        limitData = new LimitData(s2.Limit.Offset, GetTextConverter(e.Limit));
+        limitData = new LimitData(select.Limit.Offset, GetTextConverter(e.Limit));
 
-      s2.Limit = limitData;
+      select.Limit = limitData;
 
-      return s2;
+      return select;
     }
 
     protected override FragmentSql CreateFragmentSql()
@@ -366,13 +365,13 @@ namespace Devart.Data.MySql.Entity
       return Data.MySql.MySqlDataAdapter.QuoteIdentifier(name);
     }
 
-    protected override void ToQuery(SqlBuilder p, object valueType, TypeUsage overridingType)
+    protected override void ToQuery(SqlBuilder p, object value, TypeUsage overridingType)
     {
-      PrimitiveType value2Type = (PrimitiveType)overridingType.EdmType;
+      PrimitiveType targetType = (PrimitiveType)overridingType.EdmType;
       bool isBinary = false;
       string suffix = null;
 
-      switch (value2Type.PrimitiveTypeKind)
+      switch (targetType.PrimitiveTypeKind)
       {
         case PrimitiveTypeKind.Binary:
           isBinary = true;
@@ -407,7 +406,7 @@ namespace Devart.Data.MySql.Entity
         // Booleans are normalized to 0 or 1, since any non-zero value counts as true.
         case PrimitiveTypeKind.Boolean:
           p.Append("if(cast(");
-          p.Append(valueType);
+          p.Append(value);
           p.Append(" as signed)=0, 0, 1)");
           return;
         case PrimitiveTypeKind.Byte:
@@ -421,7 +420,7 @@ namespace Devart.Data.MySql.Entity
       // A type kind that no case handles leaves suffix null, which gives a cast with no closing
       // "as ...)".
       p.Append(" cast(");
-      p.Append(valueType);
+      p.Append(value);
       p.Append(suffix);
     }
   }

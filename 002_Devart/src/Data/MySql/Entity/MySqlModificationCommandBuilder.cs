@@ -46,7 +46,7 @@ namespace Devart.Data.MySql.Entity
       // The cast assumes the target is always a plain table scan.
       EntitySetBase target = ((DbScanExpression)tree.Target.Expression).Target;
 
-      bool useLAS = false;
+      bool usedLastInsertId = false;
 
       foreach (var key in target.ElementType.KeyMembers)
       {
@@ -62,11 +62,11 @@ namespace Devart.Data.MySql.Entity
         {
           // last_insert_id() returns a single AUTO_INCREMENT value, so only one key column may
           // lack a parameter.
-          if (useLAS)
+          if (usedLastInsertId)
             throw new NotSupportedException(string.Format("Server-generated keys are only supported for AUTO_INCREMENT columns. More than one key column is marked as server generated in table '{0}'.", target.Name));
           sqlBuilder.Append("last_insert_id()");
 
-          useLAS = true;
+          usedLastInsertId = true;
         }
       }
     }
@@ -129,9 +129,9 @@ namespace Devart.Data.MySql.Entity
         return new MySqlParameter(name, value);
       }
 
-      internal override void CreateParameter(DbParameterBase key, object v, DbType t, TypeUsage u)
+      internal override void CreateParameter(DbParameterBase parameter, object value, DbType dbType, TypeUsage usage)
       {
-        base.CreateParameter(key, v, t, u);
+        base.CreateParameter(parameter, value, dbType, usage);
       }
 
       /// <summary>
