@@ -102,7 +102,6 @@ namespace Devart.Data.MySql.AnalysisServices
         {
             if (restrictionValues == null || restrictionValues.Length == 0)
                 return null;
-            string[] retval = null;
             try
             {
                 if (collectionName == "Tables")
@@ -123,7 +122,7 @@ namespace Devart.Data.MySql.AnalysisServices
                 throw new Exception("The number of restrictions is not valid.");
             }
 
-            return retval;
+            return null;
         }
     }
 }
