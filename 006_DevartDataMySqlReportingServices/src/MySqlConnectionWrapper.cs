@@ -58,16 +58,13 @@ namespace Devart.Data.MySql.ReportingServices
 		// Summary:
 		//     Sets the password to its value.
 		public string Password { 
-			// The cast goes through object because UnderlyingConnection is not statically a
-			// MySqlConnection; it holds only when the base was constructed with one, as the
-			// constructor does.
-			set { ((MySqlConnection)(object)UnderlyingConnection).Password = value; }
+			set { ((MySqlConnection)UnderlyingConnection).Password = value; }
 		}
 
 		// Summary:
 		//     Sets User to its value.
 		public string UserName { 
-			set { ((MySqlConnection)(object)UnderlyingConnection).UserId = value; }
+			set { ((MySqlConnection)UnderlyingConnection).UserId = value; }
 		}
 	}
 }
