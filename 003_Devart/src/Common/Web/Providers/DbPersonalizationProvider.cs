@@ -39,7 +39,7 @@ namespace Devart.Common.Web.Providers
         throw new ArgumentNullException("config");
       base.Initialize(name, config);
       ApplicationName = DbSiteMapProviderHelper.GetApplicationName(config);
-      connectionString = DbSiteMapProviderHelper.GetConnectionStringName(config);
+      connectionString = DbSiteMapProviderHelper.GetConnectionString(config);
       DbSiteMapProviderHelper.ValidateExtraAttributes(config);
     }
 

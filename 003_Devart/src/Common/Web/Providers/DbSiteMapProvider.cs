@@ -36,7 +36,7 @@ namespace Devart.Common.Web.Providers
         throw new ArgumentNullException("config");
       base.Initialize(name, config);
       applicationName = DbSiteMapProviderHelper.GetApplicationName(config);
-      string connString = DbSiteMapProviderHelper.GetConnectionStringName(config);
+      string connString = DbSiteMapProviderHelper.GetConnectionString(config);
       connection = CreateConnection();
       // The helper's result is assigned as the connection string exactly as returned.
       connection.ConnectionString = connString;
@@ -60,7 +60,6 @@ namespace Devart.Common.Web.Providers
           // Empties the base provider's node tables first, so AddNode does not meet nodes left
           // from an earlier build.
           Clear();
-          int parentId = -1;
           if (connection.State == ConnectionState.Closed)
             connection.Open();
 
@@ -80,8 +79,7 @@ namespace Devart.Common.Web.Providers
           {
             if (dataReader.Read())
             {
-              parentId = dataReader.GetInt32(0);
-              rootNode = new SiteMapNode(this, parentId.ToString(CultureInfo.InvariantCulture),
+              rootNode = new SiteMapNode(this, dataReader.GetInt32(0).ToString(CultureInfo.InvariantCulture),
                 dataReader.GetString(1), dataReader.GetString(2));
               AddNode(rootNode);
             }
@@ -99,32 +97,32 @@ namespace Devart.Common.Web.Providers
           List<SiteMapNode> parentNodes = new List<SiteMapNode>();
           parentNodes.Add(rootNode);
 
-          DbCommand command2 = connection.CreateCommand();
-          command2.CommandText = string.Format(CultureInfo.InvariantCulture, "select nodeid, url, name, description, roles from aspnet_sitemap where lower(applicationname) = {0}appname and parentnodeid = {0}parentid", ParameterSqlPrefix);
-          command2.Connection = connection;
-          DbParameter parameter = command2.CreateParameter();
+          DbCommand childCommand = connection.CreateCommand();
+          childCommand.CommandText = string.Format(CultureInfo.InvariantCulture, "select nodeid, url, name, description, roles from aspnet_sitemap where lower(applicationname) = {0}appname and parentnodeid = {0}parentid", ParameterSqlPrefix);
+          childCommand.Connection = connection;
+          DbParameter parameter = childCommand.CreateParameter();
           parameter.ParameterName = ParameterNamePrefix + "parentid";
           parameter.DbType = DbType.Int32;
-          command2.Parameters.Add(parameter);
-          applicationNameParameter = command2.CreateParameter();
+          childCommand.Parameters.Add(parameter);
+          applicationNameParameter = childCommand.CreateParameter();
           applicationNameParameter.DbType = DbType.String;
           applicationNameParameter.Size = 0xff;
           applicationNameParameter.ParameterName = ParameterNamePrefix + "appname";
           applicationNameParameter.Value = applicationName.ToLower(CultureInfo.CurrentCulture);
-          command2.Parameters.Add(applicationNameParameter);          
+          childCommand.Parameters.Add(applicationNameParameter);          
           // Prepared once. Only the parentid value changes per iteration.
-          command2.Prepare();
+          childCommand.Prepare();
           for (int i = 0; i < parentNodes.Count; i++)
           {
             // Node keys are nodeid rendered with the invariant culture, so this converts the key
             // back to the id exactly.
             parameter.Value = Convert.ToInt32(parentNodes[i].Key, CultureInfo.InvariantCulture);
-            using (IDataReader reader2 = command2.ExecuteReader())
+            using (IDataReader childReader = childCommand.ExecuteReader())
             {
-              while (reader2.Read())
+              while (childReader.Read())
               {
                 string[] roles = null;
-                string roleString = GetNullableString(reader2, 4);
+                string roleString = GetNullableString(childReader, 4);
                 if (!string.IsNullOrEmpty(roleString))
                 {
                   // Roles split on ',' or ';' into at most 512 entries, and the last entry keeps
@@ -133,21 +131,21 @@ namespace Devart.Common.Web.Providers
                   roles = roleString.Split(new char[] { ',', ';' }, 0x200);
                 }
                 // Url, title and description are trimmed, or null when the column is NULL.
-                SiteMapNode node2 = new SiteMapNode(this,
-                  reader2.GetInt32(0).ToString(CultureInfo.InvariantCulture),
-                  GetNullableString(reader2, 1),
-                  GetNullableString(reader2, 2),
-                  GetNullableString(reader2, 3),
+                SiteMapNode childNode = new SiteMapNode(this,
+                  childReader.GetInt32(0).ToString(CultureInfo.InvariantCulture),
+                  GetNullableString(childReader, 1),
+                  GetNullableString(childReader, 2),
+                  GetNullableString(childReader, 3),
                   roles, 
                   null,
                   null,
                   null);
-                AddNode(node2, parentNodes[i]);
-                parentNodes.Add(node2);
+                AddNode(childNode, parentNodes[i]);
+                parentNodes.Add(childNode);
               }
             }
           }
-          command2.Dispose();
+          childCommand.Dispose();
           connection.Close();
         }
         return rootNode;

@@ -17,7 +17,7 @@ namespace Devart.Common.Web.Providers
     }
 
     // Returns the connection string that the "connectionStringName" attribute names.
-    public static string GetConnectionStringName(NameValueCollection config)
+    public static string GetConnectionString(NameValueCollection config)
     {
       string name = config["connectionStringName"];
       config.Remove("connectionStringName");

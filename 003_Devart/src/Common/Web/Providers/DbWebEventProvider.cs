@@ -41,7 +41,7 @@ namespace Devart.Common.Web.Providers
     {
       if (config == null)
         throw new ArgumentNullException("config");
-      connectionString = DbSiteMapProviderHelper.GetConnectionStringName(config);
+      connectionString = DbSiteMapProviderHelper.GetConnectionString(config);
       maxEventDetailsLength = MaxDetailsLength;
       string value = config["maxEventDetailsLength"];
       config.Remove("maxEventDetailsLength");
