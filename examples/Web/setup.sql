@@ -1,4 +1,4 @@
--- The example site's data: run after 003_Devart/WebTables.sql in the database web_site.
+-- The example site's data: run after Devart.Data.MySql.Web/WebTables.sql in the database web_site.
 CREATE TABLE products (
   id INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
   name VARCHAR(60) NOT NULL,

@@ -11,10 +11,10 @@ for pid in $run/nginx.pid $run/fastcgi.pid; do
 done
 [ "${1:-}" = stop ] && exit 0
 mkdir -p $run "$site/bin"
-dotnet build "$root/003_Devart/Devart.Data.MySql.Web.csproj" -nologo -v q
-cp "$root"/003_Devart/bin/Debug/net48/*.dll "$site/bin/"
+dotnet build "$root/Devart.Data.MySql.Web/Devart.Data.MySql.Web.csproj" -nologo -v q
+cp "$root"/Devart.Data.MySql.Web/bin/Debug/net48/*.dll "$site/bin/"
 mariadb -u backend -pbackend -e "DROP DATABASE IF EXISTS web_site; CREATE DATABASE web_site"
-cat "$root/003_Devart/WebTables.sql" "$site/setup.sql" | mariadb -u backend -pbackend web_site
+cat "$root/Devart.Data.MySql.Web/WebTables.sql" "$site/setup.sql" | mariadb -u backend -pbackend web_site
 fastcgi-mono-server4 /applications=/:"$site" /socket=tcp:127.0.0.1:9081 > $run/fastcgi.log 2>&1 &
 echo $! > $run/fastcgi.pid
 nginx -p "$site/" -c nginx.conf

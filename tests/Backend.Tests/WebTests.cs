@@ -23,7 +23,7 @@ namespace Backend.Tests
 
     private static MySqlConnection Create()
     {
-      string tables = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../003_Devart/WebTables.sql"));
+      string tables = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../Devart.Data.MySql.Web/WebTables.sql"));
       return Database.Create("web_test", tables +
         "CREATE TABLE items (id INT PRIMARY KEY, name VARCHAR(20));" +
         "INSERT INTO items VALUES (1, 'a'), (2, 'b'), (3, 'c'), (4, 'd'), (5, 'e');" +
