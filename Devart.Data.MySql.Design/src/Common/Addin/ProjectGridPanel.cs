@@ -244,7 +244,7 @@ namespace Devart.Common.Addin
 			ListView lvProblems = new ListView();
 			lvProblems.BorderStyle = BorderStyle.None;
 			lvProblems.Columns.AddRange(new System.Windows.Forms.ColumnHeader[] { projectHeader, descriptionHeader });
-			lvProblems.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left)));
+			lvProblems.Anchor = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left;
 			// Disabled and not scrollable, because it only serves as a static column header over
 			// the rows panel.
 			lvProblems.Enabled = false;

@@ -186,9 +186,9 @@ namespace Devart.Common.Design
 
 		static bool ConnectionEquals(string first, string second)
 		{
-			System.Data.Common.DbConnectionStringBuilder a = new System.Data.Common.DbConnectionStringBuilder();
-			a.ConnectionString = first;
-			return a.EquivalentTo(new System.Data.Common.DbConnectionStringBuilder { ConnectionString = second });
+			System.Data.Common.DbConnectionStringBuilder builder = new System.Data.Common.DbConnectionStringBuilder();
+			builder.ConnectionString = first;
+			return builder.EquivalentTo(new System.Data.Common.DbConnectionStringBuilder { ConnectionString = second });
 		}
 	}
 }

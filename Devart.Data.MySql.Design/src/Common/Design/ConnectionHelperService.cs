@@ -23,7 +23,7 @@ namespace Devart.Common.Design
 		/// <summary>
 		/// The argument is the designer host or service provider the editor works for.
 		/// </summary>
-		public abstract ConnectionEditorForm CreateConnectionEditorForm(object connection);
+		public abstract ConnectionEditorForm CreateConnectionEditorForm(object serviceProvider);
 
 		public abstract void AddAppConfigConnections(ArrayList result);
 

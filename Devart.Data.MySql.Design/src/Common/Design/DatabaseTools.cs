@@ -75,10 +75,10 @@ namespace Devart.Common.Design
 			toolsHelper.ExecuteDump(dump, designerHelper);
 		}
 
-		internal static void ExecuteStoredProcedure(IDbCommand command, DbToolsDesignerHelper designerHelper, bool flag)
+		internal static void ExecuteStoredProcedure(IDbCommand command, DbToolsDesignerHelper designerHelper, bool addDebugInfo)
 		{
 			EnsureHelper(designerHelper.GetServiceProvider(), designerHelper.GetProviderHelper().DbToolsProviderGuid);
-			toolsHelper.ExecuteStoredProcedure(command, designerHelper, flag);
+			toolsHelper.ExecuteStoredProcedure(command, designerHelper, addDebugInfo);
 		}
 
 		/// <summary>
@@ -319,10 +319,10 @@ namespace Devart.Common.Design
 
 			/// <summary>
 			/// Unlike ExecuteCommand, this rejects anything that is not a stored procedure before
-			/// touching the service. The flag is passed straight to ExecuteSql in place of the
+			/// touching the service. addDebugInfo is passed straight to ExecuteSql in place of the
 			/// fixed true.
 			/// </summary>
-			public void ExecuteStoredProcedure(IDbCommand command, DbToolsDesignerHelper designerHelper, bool flag)
+			public void ExecuteStoredProcedure(IDbCommand command, DbToolsDesignerHelper designerHelper, bool addDebugInfo)
 			{
 				if (command == null)
 					throw new ArgumentNullException("command");
@@ -331,7 +331,7 @@ namespace Devart.Common.Design
 				try
 				{
 					if (service != null)
-						this.ExecuteSource(StoredProcedureSqlSource.Create(command, designerHelper, true), flag);
+						this.ExecuteSource(StoredProcedureSqlSource.Create(command, designerHelper, true), addDebugInfo);
 				}
 				catch
 				{

@@ -11,8 +11,8 @@ namespace Devart.Common.Design {
   public abstract class DbDataSetSerializer : ReferenceSerializer {
 
     private ArrayList fillableTableNames;
-    private ArrayList fillableTablesAssignStatements;
-    ArrayList retrieveEmbededTablesStatements;
+    private ArrayList embeddedTableNames;
+    ArrayList embeddedTableStatements;
 
     protected override void AddSerializers() {
       serializers.Add(new ParentSerializer(GetSerializedType().GetProperty("Owner")));
@@ -28,8 +28,8 @@ namespace Devart.Common.Design {
     /// serializer.
     /// </summary>
     public override void BeforeDeserialize(ref CodeStatementCollection statements) {
-      retrieveEmbededTablesStatements = new ArrayList();
-      fillableTablesAssignStatements = new ArrayList();
+      embeddedTableStatements = new ArrayList();
+      embeddedTableNames = new ArrayList();
       // Walks backwards so removing the current statement does not shift the indices still to
       // visit.
       for (int i = statements.Count - 1; i >= 0; i--) {
@@ -54,16 +54,15 @@ namespace Devart.Common.Design {
           continue;
         string tableName = leftTargetExpr.PropertyName;
         CodeStatementCollection assignStatements;
-        // Here fillableTablesAssignStatements holds table property names. The group at the same
-        // index in retrieveEmbededTablesStatements holds that table's statements, so the two lists
-        // must stay parallel.
-        int tableIndex = this.fillableTablesAssignStatements.IndexOf(tableName);
+        // The group at the same index in embeddedTableStatements holds that table's statements, so
+        // the two lists must stay parallel.
+        int tableIndex = this.embeddedTableNames.IndexOf(tableName);
         if (tableIndex < 0) {
-          this.fillableTablesAssignStatements.Add(tableName);
+          this.embeddedTableNames.Add(tableName);
           assignStatements = new CodeStatementCollection();
-          this.retrieveEmbededTablesStatements.Add(assignStatements);
+          this.embeddedTableStatements.Add(assignStatements);
         } else
-          assignStatements = (CodeStatementCollection)this.retrieveEmbededTablesStatements[tableIndex];
+          assignStatements = (CodeStatementCollection)this.embeddedTableStatements[tableIndex];
         assignStatements.Add(statement);
         statements.Remove(statement);
       }
@@ -110,13 +109,13 @@ namespace Devart.Common.Design {
 
       // Relies on BeforeDeserialize having run on this instance first, since it creates both
       // lists.
-      if (fillableTablesAssignStatements.Count > 0) {
+      if (embeddedTableNames.Count > 0) {
 
         ReferenceSerializer tableSerializer = (ReferenceSerializer)serializationManager.GetSerializer(GetTableType(), typeof(CodeDomSerializer));
-        for (int i = 0; i < retrieveEmbededTablesStatements.Count; i++) {
+        for (int i = 0; i < embeddedTableStatements.Count; i++) {
           // Only public properties declared on the concrete data set type are considered;
           // inherited ones are skipped.
-          PropertyInfo propertyInfo = dataSet.GetType().GetProperty((string)fillableTablesAssignStatements[i], BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly);
+          PropertyInfo propertyInfo = dataSet.GetType().GetProperty((string)embeddedTableNames[i], BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly);
           if (propertyInfo == null)
             continue;
 
@@ -126,9 +125,9 @@ namespace Devart.Common.Design {
           if (!GetTableType().IsAssignableFrom(table.GetType()))
             continue;
 
-          CodeStatementCollection innerStatements = (CodeStatementCollection)retrieveEmbededTablesStatements[i];
+          CodeStatementCollection innerStatements = (CodeStatementCollection)embeddedTableStatements[i];
           tableSerializer.BeforeDeserialize(ref innerStatements);
-          innerStatements = (CodeStatementCollection)retrieveEmbededTablesStatements[i];
+          innerStatements = (CodeStatementCollection)embeddedTableStatements[i];
           tableSerializer.AfterDeserialize(ref table, innerStatements);
         }
       }

@@ -261,20 +261,20 @@ namespace Devart.Common.Design
 			// suppresses the download prompt.
 			if (((DbDataTable)Component).DesignTimeVisible)
 			{
-				verbs.Add(new DesignerVerb("Configure Data Table...", new EventHandler(this.OnConfigure)));
-				verbs.Add(new DesignerVerb("Preview Data...", new EventHandler(this.OnPreviewData)));
+				verbs.Add(new DesignerVerb(CONFIGURE_NAME, new EventHandler(this.OnConfigure)));
+				verbs.Add(new DesignerVerb(PREVIEW_NAME, new EventHandler(this.OnPreviewData)));
 				verbs.Add(new DesignerVerb("Create columns", new EventHandler(this.OnCreateColumns)));
 				if (DatabaseTools.IsToolsAvailable()
 						&& (DatabaseTools.IsProviderToolsReady(this, GetDbToolsProvider().DbToolsProviderGuid)
 								|| !DatabaseTools.IsProviderToolsReady(this, GetDbToolsProvider().DbToolsProviderGuid)
 								&& !DownloadDialog.CheckBoxValue(GetDbToolsProvider().DbToolsDontShowKey)))
 				{
-					verbs.Add(sqlEditorVerb = new DesignerVerb("SQL Editor...", new EventHandler(this.ShowSqlEditor)));
-					verbs.Add(builderVerb = new DesignerVerb("Query Builder...", new EventHandler(this.OnBuilderClick)));
-					verbs.Add(objectEditorVerb = new DesignerVerb("Database Object Editor...", new EventHandler(this.OnObjectEditorClick)));
-					verbs.Add(debugVerb = new DesignerVerb("Debug...", new EventHandler(this.OnDebugClick)));
-					verbs.Add(debugAddVerb = new DesignerVerb("Add debug info to routine", new EventHandler(this.ShowAddDebugInfo)));
-					verbs.Add(debugRemoveVerb = new DesignerVerb("Remove debug info from routine", new EventHandler(this.ShowRemoveDebugInfo)));
+					verbs.Add(sqlEditorVerb = new DesignerVerb(SQL_EDITOR_NAME, new EventHandler(this.ShowSqlEditor)));
+					verbs.Add(builderVerb = new DesignerVerb(QUERY_BUILDER_NAME, new EventHandler(this.OnBuilderClick)));
+					verbs.Add(objectEditorVerb = new DesignerVerb(OBJECT_EDITOR_NAME, new EventHandler(this.OnObjectEditorClick)));
+					verbs.Add(debugVerb = new DesignerVerb(DEBUG_NAME, new EventHandler(this.OnDebugClick)));
+					verbs.Add(debugAddVerb = new DesignerVerb(DEBUG_ADD_NAME, new EventHandler(this.ShowAddDebugInfo)));
+					verbs.Add(debugRemoveVerb = new DesignerVerb(DEBUG_REMOVE_NAME, new EventHandler(this.ShowRemoveDebugInfo)));
 					// Adjusts the newly created verbs to the current select command type.
 					SetVisible();
 				}
@@ -398,28 +398,28 @@ namespace Devart.Common.Design
 				DesignerActionItemCollection items = new DesignerActionItemCollection();
 				items.Add(new DesignerActionPropertyItem("Connection", "Connection", "Behavior", "Connection used by the table"));
 				items.Add(new DesignerActionPropertyItem("Active", "Active", "Live Data", "Design time live data"));
-				items.Add(new DesignerActionMethodItem(this, "OnConfigure", "Configure Data Table...", "", "Configure DataTable", false));
-				items.Add(new DesignerActionMethodItem(this, "OnPreviewData", "Preview Data...", "", "Preview data", false));
+				items.Add(new DesignerActionMethodItem(this, "OnConfigure", CONFIGURE_NAME, "", "Configure DataTable", false));
+				items.Add(new DesignerActionMethodItem(this, "OnPreviewData", PREVIEW_NAME, "", "Preview data", false));
 				items.Add(new DesignerActionMethodItem(this, "OnCreateColumns", "Create columns", "", "Configure DataTable", false));
 				IdeFactory.CreateIde(this);
 				if (DatabaseTools.IsProviderToolsReady(this, ((DbDataTableDesigner)designer).GetDbToolsProvider().DbToolsProviderGuid)
 						|| !DatabaseTools.IsProviderToolsReady(this, ((DbDataTableDesigner)designer).GetDbToolsProvider().DbToolsProviderGuid)
 						&& !DownloadDialog.CheckBoxValue(((DbDataTableDesigner)designer).GetDbToolsProvider().DbToolsDontShowKey))
 				{
-					items.Add(new DesignerActionMethodItem(this, "OnSqlEditor", "SQL Editor...", "DbTools", "Invoke SQL Editor", false));
+					items.Add(new DesignerActionMethodItem(this, "OnSqlEditor", SQL_EDITOR_NAME, "DbTools", "Invoke SQL Editor", false));
 					// A text command, or no command at all, offers the query builder. Any other
 					// command type offers the object editor instead.
 					if (((DbDataTable)designer.Component).SelectCommand == null
 							|| ((DbDataTable)designer.Component).SelectCommand.CommandType == CommandType.Text)
-						items.Add(new DesignerActionMethodItem(this, "OnBuilder", "Query Builder...", "DbTools", "Invoke Query Builder", false));
+						items.Add(new DesignerActionMethodItem(this, "OnBuilder", QUERY_BUILDER_NAME, "DbTools", "Invoke Query Builder", false));
 					else
-						items.Add(new DesignerActionMethodItem(this, "OnObjectEditor", "Database Object Editor...", "DbTools", "Invoke object editor", false));
-					items.Add(new DesignerActionMethodItem(this, "OnDebug", "Debug...", "DbTools Debug", "Invoke Debugger", false));
+						items.Add(new DesignerActionMethodItem(this, "OnObjectEditor", OBJECT_EDITOR_NAME, "DbTools", "Invoke object editor", false));
+					items.Add(new DesignerActionMethodItem(this, "OnDebug", DEBUG_NAME, "DbTools Debug", "Invoke Debugger", false));
 					// Debug info can be added or removed only for stored procedures.
 					if (((DbDataTable)base.Component).SelectCommand != null && ((DbDataTable)base.Component).SelectCommand.CommandType == CommandType.StoredProcedure)
 					{
-						items.Add(new DesignerActionMethodItem(this, "OnAddDebugInfo", "Add debug info to routine", "DbTools Debug", "Add debug info to routine", false));
-						items.Add(new DesignerActionMethodItem(this, "OnRemoveDebugInfo", "Remove debug info from routine", "DbTools Debug", "Remove debug info from routine", false));
+						items.Add(new DesignerActionMethodItem(this, "OnAddDebugInfo", DEBUG_ADD_NAME, "DbTools Debug", "Add debug info to routine", false));
+						items.Add(new DesignerActionMethodItem(this, "OnRemoveDebugInfo", DEBUG_REMOVE_NAME, "DbTools Debug", "Remove debug info from routine", false));
 					}
 				}
 				return items;
@@ -732,9 +732,9 @@ namespace Devart.Common.Design
 			{
 				// Failures from the reflected CreateColumns call arrive wrapped, so the inner
 				// message is the one shown.
-				TargetInvocationException e2 = e as TargetInvocationException;
-				if (e2 != null)
-					e = e2.InnerException;
+				TargetInvocationException invocationException = e as TargetInvocationException;
+				if (invocationException != null)
+					e = invocationException.InnerException;
 				MessageBox.Show(e.Message, dataTable.GetType().Name, MessageBoxButtons.OK, MessageBoxIcon.Stop);
 			}
 		}
@@ -910,10 +910,9 @@ namespace Devart.Common.Design
 				dataTable.TableMapping.SourceTable = dataTable.TableMapping.DataSetTable = dataTable.TableName;
 			}
 			DataColumnMappingCollection columnMappings = dataTable.TableMapping.ColumnMappings;
-			int n = columnMappings.Count;
 			// The loop runs backwards so that RemoveAt does not shift the entries still to be
 			// visited.
-			for (int i = n - 1; i >= 0; i--)
+			for (int i = columnMappings.Count - 1; i >= 0; i--)
 			{
 				DataColumnMapping columnMapping = columnMappings[i];
 				if (dataTable.Columns.IndexOf(columnMapping.DataSetColumn) < 0)

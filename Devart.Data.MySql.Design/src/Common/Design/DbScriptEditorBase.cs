@@ -25,7 +25,7 @@ namespace Devart.Common.Design
 		private System.ComponentModel.IContainer components;
 		protected DbScript Script;
 		private DbScript sourceScript;
-		private object Site;
+		private object componentSite;
 
 		protected abstract ConnectionHelperService CreateConnectionHelper();
 		protected abstract string ProviderName { get; }
@@ -70,8 +70,8 @@ namespace Devart.Common.Design
 		{
 			// Falls back to a plain non-wrapping RichTextBox when the provider's tools are not
 			// available for this site.
-			if (DatabaseTools.IsProviderToolsReady((IServiceProvider)Site, ProviderName))
-				return DatabaseTools.CreateEditorControl(sourceScript != null ? sourceScript.Connection : null, (IServiceProvider)Site, ProviderName);
+			if (DatabaseTools.IsProviderToolsReady((IServiceProvider)componentSite, ProviderName))
+				return DatabaseTools.CreateEditorControl(sourceScript != null ? sourceScript.Connection : null, (IServiceProvider)componentSite, ProviderName);
 			else
 			{
 				RichTextBox textBox = new RichTextBox();
@@ -133,7 +133,7 @@ namespace Devart.Common.Design
 			{
 				sourceScript = (DbScript)component;
 
-				Site = component.Site;
+				componentSite = component.Site;
 
 				CopyScript(sourceScript, Script);
 				ReplaceEditor();

@@ -88,7 +88,7 @@ namespace Devart.Common.Design
 			IContainer container = new Container();
 			container.Add(adapter);
 
-			DataAdapterEditorForm editor = designer.CreateDataAdapterEditor(container, ((System.Web.UI.Control)dataSource).Site.Name);
+			DataAdapterEditorForm editor = designer.CreateDataAdapterEditor(container, dataSource.Site.Name);
 			editor.DesignerHost = (IDesignerHost)designer.Component.Site.GetService(typeof(IDesignerHost));
 
 			editor.InitializeForWebEnvironment();
@@ -98,16 +98,15 @@ namespace Devart.Common.Design
 			// a command the editor removed is cleared along with its parameters.
 			if(editor.ShowDialog() == DialogResult.OK)
 			{
-				System.Data.Common.DbDataAdapter da = adapter;
-				if(da.SelectCommand != null)
+				if(adapter.SelectCommand != null)
 				{
 					// Only the select command's connection updates the data source's connection
 					// string.
-					if(da.SelectCommand.Connection != null)
-						dataSource.ConnectionString = da.SelectCommand.Connection.ConnectionString;
-					dataSource.SelectCommand = da.SelectCommand.CommandText;
-					dataSource.SelectCommandType = DbSqlDataSourceDesigner.ToSqlDataSourceCommandType(da.SelectCommand.CommandType);
-					designer.CopyFromDbParameters(da.SelectCommand.Parameters, dataSource.SelectParameters);
+					if(adapter.SelectCommand.Connection != null)
+						dataSource.ConnectionString = adapter.SelectCommand.Connection.ConnectionString;
+					dataSource.SelectCommand = adapter.SelectCommand.CommandText;
+					dataSource.SelectCommandType = DbSqlDataSourceDesigner.ToSqlDataSourceCommandType(adapter.SelectCommand.CommandType);
+					designer.CopyFromDbParameters(adapter.SelectCommand.Parameters, dataSource.SelectParameters);
 				}
 				else
 				{
@@ -115,11 +114,11 @@ namespace Devart.Common.Design
 					dataSource.SelectParameters.Clear();
 				}
 
-				if(da.InsertCommand != null)
+				if(adapter.InsertCommand != null)
 				{
-					dataSource.InsertCommand = da.InsertCommand.CommandText;
-					dataSource.InsertCommandType = DbSqlDataSourceDesigner.ToSqlDataSourceCommandType(da.InsertCommand.CommandType);
-					designer.CopyFromDbParameters(da.InsertCommand.Parameters, dataSource.InsertParameters);
+					dataSource.InsertCommand = adapter.InsertCommand.CommandText;
+					dataSource.InsertCommandType = DbSqlDataSourceDesigner.ToSqlDataSourceCommandType(adapter.InsertCommand.CommandType);
+					designer.CopyFromDbParameters(adapter.InsertCommand.Parameters, dataSource.InsertParameters);
 				}
 				else
 				{
@@ -127,11 +126,11 @@ namespace Devart.Common.Design
 					dataSource.InsertParameters.Clear();
 				}
 
-				if(da.UpdateCommand != null)
+				if(adapter.UpdateCommand != null)
 				{
-					dataSource.UpdateCommand = da.UpdateCommand.CommandText;
-					dataSource.UpdateCommandType = DbSqlDataSourceDesigner.ToSqlDataSourceCommandType(da.UpdateCommand.CommandType);
-					designer.CopyFromDbParameters(da.UpdateCommand.Parameters, dataSource.UpdateParameters);
+					dataSource.UpdateCommand = adapter.UpdateCommand.CommandText;
+					dataSource.UpdateCommandType = DbSqlDataSourceDesigner.ToSqlDataSourceCommandType(adapter.UpdateCommand.CommandType);
+					designer.CopyFromDbParameters(adapter.UpdateCommand.Parameters, dataSource.UpdateParameters);
 				}
 				else
 				{
@@ -139,11 +138,11 @@ namespace Devart.Common.Design
 					dataSource.UpdateParameters.Clear();
 				}
 
-				if(da.DeleteCommand != null)
+				if(adapter.DeleteCommand != null)
 				{
-					dataSource.DeleteCommand = da.DeleteCommand.CommandText;
-					dataSource.DeleteCommandType = DbSqlDataSourceDesigner.ToSqlDataSourceCommandType(da.DeleteCommand.CommandType);
-					designer.CopyFromDbParameters(da.DeleteCommand.Parameters, dataSource.DeleteParameters);
+					dataSource.DeleteCommand = adapter.DeleteCommand.CommandText;
+					dataSource.DeleteCommandType = DbSqlDataSourceDesigner.ToSqlDataSourceCommandType(adapter.DeleteCommand.CommandType);
+					designer.CopyFromDbParameters(adapter.DeleteCommand.Parameters, dataSource.DeleteParameters);
 				}
 				else
 				{
@@ -199,9 +198,9 @@ namespace Devart.Common.Design
 			adapter.SelectCommand.CommandType = DbSqlDataSourceDesigner.ToCommandType(dataSource.SelectCommandType);
 			designer.CopyToDbParameters(dataSource.SelectParameters, adapter.SelectCommand.Parameters);
 
-			DataPreviewer f = new DataPreviewer(adapter, "DataSource", this, true);
-			f.ShowDialog();
-			f.Dispose();
+			DataPreviewer previewer = new DataPreviewer(adapter, "DataSource", this, true);
+			previewer.ShowDialog();
+			previewer.Dispose();
 			adapter.SelectCommand.Connection.Dispose();
 		}
 

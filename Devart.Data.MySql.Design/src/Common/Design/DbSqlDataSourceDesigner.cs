@@ -46,7 +46,7 @@ namespace Devart.Common.Design
 				// A connection that refers to a stored setting keeps its own string, so only
 				// inline connections copy the new value.
 				if(CurrentConnection.PropertyReference == null)
-					CurrentConnection.ConnectionString = ((SqlDataSource)(DbSqlDataSource)ce.Component).ConnectionString;
+					CurrentConnection.ConnectionString = ((SqlDataSource)ce.Component).ConnectionString;
 
 				UpdateCaption(CurrentConnection);
 			}
@@ -87,7 +87,7 @@ namespace Devart.Common.Design
 
 			if(inlineConnection == null)
 			{
-				inlineConnection = new DesignConnection(((SqlDataSource)(DbSqlDataSource)component).ConnectionString, null, null, SourceType.InlineConnection, null, null);
+				inlineConnection = new DesignConnection(((SqlDataSource)component).ConnectionString, null, null, SourceType.InlineConnection, null, null);
 				// The caption is cut to 20 characters plus "..." when longer; a string of 19
 				// characters is shown whole.
 				inlineConnection.Name = inlineConnection.Caption = inlineConnection.ConnectionString.Length < 20 ? inlineConnection.ConnectionString
@@ -341,8 +341,8 @@ namespace Devart.Common.Design
 			{
 				// A bare Container gives the connection a site, so Site.Name can be set later; the
 				// name is overwritten by UpdateCaption.
-				Container app = new Container();
-				app.Add(cn.ConnectionComponent, "connection");
+				Container container = new Container();
+				container.Add(cn.ConnectionComponent, "connection");
 			}
 		}
 
@@ -379,9 +379,9 @@ namespace Devart.Common.Design
 			bool isExpression = ((IExpressionsAccessor)ds).Expressions.Contains("ConnectionString");
 			if(pc != null)
 			{
-				IComponentChangeService svc = (IComponentChangeService)((Control)ds).Site.GetService(typeof(IComponentChangeService));
+				IComponentChangeService svc = (IComponentChangeService)ds.Site.GetService(typeof(IComponentChangeService));
 				if(svc != null)
-					svc.OnComponentChanged(ds, isExpression ? null : pc, null, isExpression ? null : ((SqlDataSource)ds).ConnectionString);
+					svc.OnComponentChanged(ds, isExpression ? null : pc, null, isExpression ? null : ds.ConnectionString);
 			}
 		}
 
@@ -485,7 +485,7 @@ namespace Devart.Common.Design
 		/// This runs the other way; Char maps to a fixed-length string, and Empty, DBNull and
 		/// unlisted codes map to Object.
 		/// </summary>
-		private static DbType GetTypeCode(TypeCode typeCode)
+		private static DbType GetDbType(TypeCode typeCode)
 		{
 			switch(typeCode)
 			{
@@ -553,7 +553,7 @@ namespace Devart.Common.Design
 				parameter.ParameterName = p.Name;
 				parameter.Direction = p.Direction;
 				parameter.Value = p.DefaultValue;
-				parameter.DbType = GetTypeCode(p.Type);
+				parameter.DbType = GetDbType(p.Type);
 				parameter.Size = p.Size;
 				to.Add(parameter);
 			}

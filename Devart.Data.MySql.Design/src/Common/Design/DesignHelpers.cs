@@ -475,16 +475,16 @@ namespace Devart.Common.Design
 
     public static string SanitizeIdentifier(string dirtyIdentifier)
     {
-      char[] a = dirtyIdentifier.ToCharArray();
+      char[] chars = dirtyIdentifier.ToCharArray();
 
-      for (int i = 0; i < a.Length; i++)
+      for (int i = 0; i < chars.Length; i++)
       {
         // The first character must be a letter and later ones letters or digits; anything else
         // becomes '_', so "1a-b" gives "_a_b" and the length is kept.
-        if (((i == 0 && !Char.IsLetter(a[i])) || (i != 0 && !(Char.IsLetterOrDigit(a[i]))))) a[i] = '_';
+        if (((i == 0 && !Char.IsLetter(chars[i])) || (i != 0 && !(Char.IsLetterOrDigit(chars[i]))))) chars[i] = '_';
       }
 
-      return new string(a);
+      return new string(chars);
     }
 
     public static bool ContainsReference(IEnumerable items, object item)

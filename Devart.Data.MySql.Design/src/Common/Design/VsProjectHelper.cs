@@ -141,14 +141,14 @@ namespace Devart.Common.Design
 		{
 			object outputType = GetPropertyValue(project.Properties, "OutputType");
 
-			// Only int values 0 and 1 are treated as executable output types. Any other type or
-			// value gives false.
+			// Only the int values of WinExe and Exe are treated as executable output types. Any
+			// other type or value gives false.
 			if (outputType != null && outputType.GetType() == typeof(System.Int32))
 			{
 				switch ((int)outputType)
 				{
-					case 0:
-					case 1:
+					case (int)VSLangProj.prjOutputType.prjOutputTypeWinExe:
+					case (int)VSLangProj.prjOutputType.prjOutputTypeExe:
 						return true;
 				}
 			}

@@ -21,7 +21,7 @@ namespace Devart.Data.MySql.Design
 		internal ComboBox cbDatabase = new ComboBox();
 		internal TextBox tbCertificate = new TextBox();
 
-		public MySqlConnectionEditor(object connection) : base(connection)
+		public MySqlConnectionEditor(object serviceProvider) : base(serviceProvider)
 		{
 			udPort.Maximum = 65535;
 			udPort.Value = 3306;

@@ -25,9 +25,9 @@ namespace Devart.Data.MySql.Design
 			return new MySqlConnection();
 		}
 
-		public override ConnectionEditorForm CreateConnectionEditorForm(object connection)
+		public override ConnectionEditorForm CreateConnectionEditorForm(object serviceProvider)
 		{
-			return new MySqlConnectionEditor(connection);
+			return new MySqlConnectionEditor(serviceProvider);
 		}
 
 		/// <summary>
